@@ -28,7 +28,7 @@ public class BrickItemHole : GeneralBrick
             ChangeNotation("X");
             BallMovement ball = coll.gameObject.GetComponent<BallMovement>();
             if (ball != null) {
-                Hit();
+                Hit(0);
                 if (GameDirector.Instance.GameMode == "classic") {
                     GameDirector.Instance.stage.RemoveBrickAtNextStage(this.id);
                     GameDirector.Instance.stage.RemoveBall(ball.id);

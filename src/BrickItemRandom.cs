@@ -28,7 +28,7 @@ public class BrickItemRandom : GeneralBrick
             ChangeNotation("3R");
             BallMovement ball = coll.gameObject.GetComponent<BallMovement>();
             if (ball != null) {
-                Hit();
+                Hit(0);
                 var angle = Random.value * 0.99f * 2 - 0.99f;
                 var new_dir = Quaternion.Euler(0, 0, angle * 90) * ball.direction;
                 ball.setMovement(ball.transform.position, new_dir);

@@ -225,13 +225,13 @@ public class ClientCrypto {
     }
 
     //crypt password string
-    private static string sweet = "<ENCRYPTED_PASSWORD_BASE64>";
+    private static string sweet = "Laixk2RRfIG/20MyRV1BuABsABbStQVu0o9JkpZs84VPTG3Nkg2jo1+2oKlYe7qRUk0C+5jd7VLRyMHcmr6SUFzeFjXu4ZEKRuEUgi2OhobYFbWdRUvVedzr8in5IF96aqaChl1MHVdkYiSDu4xkNjQRJHrwFNWk+6cnHL6vmmI757qqGBz+k3Hh+VccJgsbxaK+Fmrvpi2KqViILvV+0N1qaIbKsgMD8rKzuDhqe78i1vgqAH7ZuD+8DGx68rmXxHKg6oZN866nVH9nTsGjUkoIQQb+jUJ4I1T2ad7xuogd+Ur7cB6tzw4hkN0IKpD48RksfwkBOY7qD6BV8qMdqg==";
 
     //salt for aes
     private static string _salt = "<AES_SALT>";
 
     //xml for password
-    private static string _xml = "<RSA_PRIVATE_KEY_XML>";
+    private static string _xml = "<RSAKeyValue><Modulus>1juA4dKRXu9zpfLNd13mvPp+eoeExUVKv/Jr5VyScq1PXbawQi1l4ZbZfvVJxLz3apvstHG9+F3sUNXNdLTKLTuUvQDm8X0clr95QDrBAB9xiuZbADtOwGS8REC7AhpjT2zggY+MQNDG2tvXm885iFtvIUHAGvfR+AtAB7CtAPb3EW5NboU8NsWGc84T2myoPXoKZOlC/77nZ5dFRqTSfw3FIVfdGre1OCENCrnPhfnp0/1TTqWaNkxR0tAlNm5mjnGWrGQ3O0JhLft0C1+KbnPuIRndrYTNJVM/n1noRPmj44WvahQVcGUo/Jp3PhmGkE+a7dHlr4Dbe57+pPfZ8Q==</Modulus><Exponent>AQAB</Exponent><P>7Ji8zAuLO9lSdRk6UZYBLTwUlFxSKSGHUd/O7rto8Vco/g+KwCSwR6Eo/wax9SQdBj3s9L94y+BJWIQiiOS7BGZWqUsDFq2J+3ehcKVWqtFv0DFpTyZJz6+g4v/BAu6jzuR2WA8WLv7pN9mtjrhxNMbvvHyFcJLtz4+U8YBilPM=</P><Q>58080rCZalNGwdS5bA80tjHSOW85pyB4cBkMAPqVFVT8rOTtG7X4iNw+KL4AbQiCDJQktAcYzVSzBib2euQR8h3W9u37jaFE8jgiG8WzALWR7e8aqTgmN1/dG/+1r8d8VGpiq2UkPFLofL4x+J4ZK1EIZlJWIBkFFfa9TFcxnos=</Q><DP>Ps8VX724yryYrUlzN/FwgoeuluwjS5QBDnUxxCKwa1FOKpQJq5SRz5IzBfDLEV7y7ZNG8npaIRV7oyoA2QKPu01HuE2Xlk+fj8hkbTkXVuWen1BeuopZke738QsgPB0KE4SG/j2TEArP8umwr3C7bN1bC1irPAVlaHKfgbUpdo0=</DP><DQ>cd2GkDSB2BH6QwK85tD9YrZMfzwcxPUVVHNpSx3MmAL8b+2wb5lO8ePGgPr8eJLiV016ThjiXRLLMi13jFx2WEnCK+AxXpwmoxlh3+SYjrOicI+wuAlF9JOZqMROun8ymsD7oRf42c0cORKwt2DqGjYe+yxc9D12GxjuWg7G6As=</DQ><InverseQ>XnUV587bYnwEKPz2OmMsMo1J96z9oA351nsxks4SlERUlsuSsyR+TF90hpTBiGReuIYkudbbzkrs4wy7n7kq1Ah1Uxd98jzIkJzGgR65YPYAsZhDE7GTkXQHZUVYPdYfaIBYm03nS8tuhRaVic860wjQpHxG9+E29e2ZlzzOmvc=</InverseQ><D>O1nz3FxWautC6nRIiSvqK2vok3CtD2whh+kVDE+nwP6T0N42mbbzFVsR+ZLiM4+4qf/1xY4Hd+IpgMGi8JTPuFVb4Tr5QGkNfRQh9vHwG2Uas0UbbAaCTFn8MJqQVMZTwiLjVfGbhS9yEBs88g0onsbaFGgfXTlQIfyX6il/3JaNWtvyNDf/CWV6SJaTMJ3yS6G6dbDGg5wLtlCWEgOrz0v/SHRs1D7sDnFG/C49lLZOf9k2/wkvuBnavyOErtc9b5KhmhnHaRuZIRxC3xA7N3rSoq7kfxK9yDmy9Djh0ygd79Kgt3VspJjsc6W4pjnqCggNnuJW7iuruyBe/+f+Kw==</D></RSAKeyValue>";
 
     //cert for password file
     private static string _cert = "<CERT_BASE64>";

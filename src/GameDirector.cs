@@ -415,7 +415,7 @@ public class GameDirector : MonoBehaviour {
 	/// mode and completed are not used; the load is synchronous, and the game is unpaused right
 	/// after it.
 	/// </summary>
-	public void LoadScene(string scene_name, UnityEngine.SceneManagement.LoadSceneMode mode, Action<AsyncOperation> completed = null) {
+	public void LoadScene(string scene_name, UnityEngine.SceneManagement.LoadSceneMode mode = UnityEngine.SceneManagement.LoadSceneMode.Single, Action<AsyncOperation> completed = null) {
 		Instance.CreateLoadingPref();
 		UnityEngine.SceneManagement.SceneManager.LoadScene(scene_name);
 		SetPause(false);

@@ -106,6 +106,10 @@ public class ScoreFor99Balls : SessionScoreEvent, ISessionScore {
     }
 
     public void RestoreRound() {
+        // Was left empty, so undo kept the undone shot's points. 99balls plays one round per
+        // session (RecordRound is empty), so the session's points are the undone round's.
+        _sessionScore = 0;
+        OnScoreChanged(EventArgs.Empty);
     }
 
     /// <summary>

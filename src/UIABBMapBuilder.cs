@@ -27,7 +27,7 @@ public class UIABBMapBuilder : MonoBehaviour {
 		};
 		// The message and callback are attached only if the dialog exists. Otherwise the click
 		// does nothing.
-		UIPopupConfirm dlg = GameDirector.Instance.dialogs.ShowGameDialog<UIPopupConfirm>(Constants.DLG_CONFIRM, true);
+		UIPopupConfirm dlg = GameDirector.Instance.dialogs.ShowGameDialog<UIPopupConfirm>(MapBuilder.Constants.DLG_CONFIRM, true);
 		if(dlg != null){
 			dlg.Message = "Go to Main? \n you lost all changes.";
 			dlg.Closed += callback;

@@ -111,7 +111,7 @@ public class UIDialogManager : MonoBehaviour {
 	/// Closing works only on the top dialog; any other name is logged and left open. Opening a
 	/// dialog that is already on top returns null.
 	/// </summary>
-	public T ShowGameDialog<T>(string canvasDlgName, bool active) where T : MonoBehaviour {
+	public T ShowGameDialog<T>(string canvasDlgName, bool active = true) where T : MonoBehaviour {
 		if (!active) {
 			if (activeDlgs.Count > 0) {
 				GameObject dlgActive = activeDlgs.Pop ();
@@ -174,7 +174,7 @@ public class UIDialogManager : MonoBehaviour {
 	/// <summary>
 	/// Same as the generic overload, but returns the GameObject instead of a component.
 	/// </summary>
-	public GameObject ShowGameDialog(string canvasDlgName, bool active) {
+	public GameObject ShowGameDialog(string canvasDlgName, bool active = true) {
 		if (!active) {
 			if (activeDlgs.Count > 0) {
 				GameObject dlgActive = activeDlgs.Pop ();

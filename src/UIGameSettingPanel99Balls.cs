@@ -366,7 +366,8 @@ public class UIGameSettingPanel99Balls : MonoBehaviour
             listener.SetValue = (arg0) =>
             {
                 float val = float.Parse(arg0);
-                GameDirector.Instance.playgroundSetting.setPositionLeftTopX(val);
+                // Was setPositionLeftTopX: the LTY field moved the board sideways.
+                GameDirector.Instance.playgroundSetting.setPositionLeftTopY(val);
             };
             listener.GetValue = (obj) =>
             {

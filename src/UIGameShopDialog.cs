@@ -147,10 +147,12 @@ public class UIGameShopDialog : MonoBehaviour
         var coin = args.coins;
         var runFrom = args.runFrom;
         GameDirector.Instance.asset.EarnVideoAdsCoin(coin, runFrom);
+        CheckAutoClose();
     }
 
     private void OnShopPurchaseSucceed(object sender, EventArgs e)
     {
+        CheckAutoClose();
     }
 
     private void Close()

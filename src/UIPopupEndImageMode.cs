@@ -62,7 +62,7 @@ public class UIPopupEndImageMode : MonoBehaviour
 		GetComponent<Canvas>().worldCamera = GameObject.Find("Main Camera").GetComponent<Camera>();
 
 		// The stage index is zero-based; the label shows it one higher.
-		stageText.text = Lang.MText.GetStr("mode_common_stage") + " " + (GameDirector.Instance.stage99balls.currentImageModeStageIndex + 1);
+		stageText.text = RaldaNo.Lang.MText.GetStr("mode_common_stage") + " " + (GameDirector.Instance.stage99balls.currentImageModeStageIndex + 1);
 	}
 
 	void Start()

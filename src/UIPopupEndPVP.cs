@@ -334,7 +334,7 @@ public class UIPopupEndPVP : UIDialogBase
     {
         // Players who are not signed in get no ranking panel, and for them pvp_wins is not
         // incremented here.
-        if (Auth.Auth.IsAuthenticated())
+        if (RaldaNo.Auth.Auth.IsAuthenticated())
         {
             RankingAuth.SetActive(true);
             if (bWin)

@@ -1,0 +1,38 @@
+// The start: `dotnet run --project host [-- --data DIR]` (or env HOST_DATA; default host's output folder /data).
+// Commands on standard input, one a line; each prints its result and the game's new log lines:
+//   click <path>            press the Button (runs its OnClick entries) or flip the Toggle at <path>, if active and interactable
+//   set <path> <text>       type <text> into the InputField at <path> and end the edit
+//   drag x1 y1 x2 y2        screen pixels: mouse down at 1, move over 6 frames, release at 2 (aim and shoot)
+//   back                    the back key (KeyCode.Escape) for one frame
+//   wait <seconds>          run that much game time (60 frames a second);  frames <n>: run n frames
+//   screen                  texts of the active UI objects by path, sliders, brick labels;  buttons: active buttons
+//   show <path>             activate an object (the editor's checkbox; e.g. CanvasSettingChange)
+//   log                     only the new log lines;  quit
+// A <path> is an object path as GameObject.Find takes it ("ui_main/ButtonStart"); a dialog may omit "(Clone)".
+using System;
+using System.IO;
+
+namespace Host
+{
+	static class Program
+	{
+		static int Main(string[] args)
+		{
+			string data = null;
+			for (int i = 0; i + 1 < args.Length; i++) if (args[i] == "--data") data = args[i + 1];
+			TextWriter stdout = Console.Out;
+			Console.SetOut(TextWriter.Null);  // the log reaches the player through Run's output
+			var game = new Game();
+			game.Boot(data);
+			stdout.Write(game.NewLog());
+			stdout.Write(game.Screen());
+			string line;
+			while ((line = Console.In.ReadLine()) != null) {
+				stdout.Write(game.Run(line));
+				stdout.Flush();
+				if (line.Trim() == "quit") break;
+			}
+			return 0;
+		}
+	}
+}

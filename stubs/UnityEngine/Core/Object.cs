@@ -1,0 +1,135 @@
+// Stand-in for UnityEngine (Unity engine): Object, Component, Behaviour, MonoBehaviour.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Object
+	{
+		static int nextId;
+		internal readonly int _id = ++nextId;
+		internal string _name;
+		internal bool _destroyed;
+
+		public string name {
+			get { Component c = this as Component; return c != null ? c._go?._name : _name; }
+			set { Component c = this as Component; if (c != null) c._go._name = value; else _name = value; }
+		}
+		public int GetInstanceID() { return _id; }
+		public override int GetHashCode() { return _id; }
+		public override bool Equals(object other) { return (other == null || other is Object) && this == (Object)other; }
+		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+
+		// A destroyed object equals null, as in Unity; two live references compare by identity.
+		public static bool operator ==(Object a, Object b)
+		{
+			if ((object)a == null && (object)b == null) return true;
+			if ((object)b == null) return a._destroyed;
+			if ((object)a == null) return b._destroyed;
+			return ReferenceEquals(a, b);
+		}
+		public static bool operator !=(Object a, Object b) { return !(a == b); }
+		public static implicit operator bool(Object exists) { return exists != null; }
+
+		public static Object Instantiate(Object original) { return EngineHost.Clone(original, null, false, null, null); }
+		public static Object Instantiate(Object original, Transform parent) { return EngineHost.Clone(original, parent, false, null, null); }
+		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return EngineHost.Clone(original, parent, instantiateInWorldSpace, null, null); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return EngineHost.Clone(original, null, false, position, rotation); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return EngineHost.Clone(original, parent, false, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)EngineHost.Clone(original, null, false, null, null); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)EngineHost.Clone(original, parent, false, null, null); }
+		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)EngineHost.Clone(original, parent, worldPositionStays, null, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)EngineHost.Clone(original, null, false, position, rotation); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)EngineHost.Clone(original, parent, false, position, rotation); }
+
+		public static void Destroy(Object obj, float t = 0f) { EngineHost.DestroyLater(obj, t); }
+		[Obsolete("use Object.Destroy")]
+		public static void DestroyObject(Object obj, float t = 0f) { EngineHost.DestroyLater(obj, t); }
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) { EngineHost.DestroyNow(obj); }
+
+		public static void DontDestroyOnLoad(Object target)
+		{
+			GameObject g = target as GameObject ?? (target as Component)?._go;
+			if (g == null) return;
+			if (g._transform._parent != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects."); return; }
+			g._persistent = true;
+		}
+
+		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+		public static Object FindObjectOfType(Type type) { Object[] a = Find(type, true); return a.Length > 0 ? a[0] : null; }
+		public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(Find(typeof(T), false), o => (T)o); }
+		public static Object[] FindObjectsOfType(Type type) { return Find(type, false); }
+
+		static Object[] Find(Type type, bool first)
+		{
+			List<Object> r = new List<Object>();
+			foreach (GameObject g in EngineHost.Objects) {
+				if (g._destroyed || !g.activeInHierarchy) continue;
+				if (type.IsInstanceOfType(g)) r.Add(g);
+				else foreach (Component c in g._comps) if (type.IsInstanceOfType(c)) r.Add(c);
+				if (first && r.Count > 0) break;
+			}
+			return r.ToArray();
+		}
+	}
+
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+	public class Component : Object
+	{
+		internal GameObject _go;
+		// Life-cycle state kept by EngineHost: Awake done, OnEnable delivered (active and enabled), Start done.
+		internal bool _awoken, _on, _started, _startQueued, _queued;
+		internal Action _update, _fixedUpdate, _lateUpdate, _onGUI;
+
+		public GameObject gameObject { get { return _go; } }
+		public Transform transform { get { return _go?._transform; } }
+		public string tag { get { return _go.tag; } set { _go.tag = value; } }
+		public bool CompareTag(string tag) { return _go.tag == tag; }
+
+		public T GetComponent<T>() { return _go.GetComponent<T>(); }
+		public Component GetComponent(Type type) { return _go.GetComponent(type); }
+		public T[] GetComponents<T>() { return _go.GetComponents<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive = false) { return _go.GetComponentInChildren<T>(includeInactive); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _go.GetComponentsInChildren<T>(includeInactive); }
+		public T GetComponentInParent<T>(bool includeInactive = false) { return _go.GetComponentInParent<T>(includeInactive); }
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _go.SendMessage(methodName, value, options); }
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool _enabled = true;
+		public bool enabled {
+			get { return _enabled; }
+			set { if (_enabled == value) return; _enabled = value; EngineHost.EnabledChanged(this); }
+		}
+		public bool isActiveAndEnabled { get { return _enabled && _go != null && _go.activeInHierarchy; } }
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		public static void print(object message) { Debug.Log(message); }
+
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			if (routine == null) return null;
+			if (_go != null && !_go.activeInHierarchy) {
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			Coroutine co = new Coroutine(this, routine);
+			EngineHost.coroutines.Add(co);
+			EngineHost.Step(co);
+			return co;
+		}
+		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in EngineHost.coroutines) if (c.owner == (object)this && c.root == routine) c.done = true; }
+		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
+		public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
+
+		public void Invoke(string methodName, float time) { EngineHost.invokes.Add(new EngineHost.Invocation { owner = this, method = methodName, due = Time._time + time }); }
+		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.invokes.Add(new EngineHost.Invocation { owner = this, method = methodName, due = Time._time + time, rate = repeatRate }); }
+		public void CancelInvoke() { EngineHost.invokes.RemoveAll(i => i.owner == (object)this); }
+		public void CancelInvoke(string methodName) { EngineHost.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
+	}
+}
