@@ -14,13 +14,26 @@ namespace Host
 	{
 		int logSeen;
 
+		// host/ (where it was built from); its data/ folder is the default persistentDataPath.
+		static string HostDir {
+			get {
+				var m = typeof(Game).Assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyMetadataAttribute), false)
+					.Cast<System.Reflection.AssemblyMetadataAttribute>().FirstOrDefault(a => a.Key == "HostDir");
+				return m != null && Directory.Exists(m.Value) ? m.Value : AppContext.BaseDirectory;
+			}
+		}
+
 		// Unity's start: the stand-in's paths and platform, the BeforeSceneLoad methods, then the first scene.
 		public void Boot(string dataDir = null)
 		{
-			dataDir = dataDir ?? Environment.GetEnvironmentVariable("HOST_DATA") ?? Path.Combine(AppContext.BaseDirectory, "data");
+			dataDir = dataDir ?? Environment.GetEnvironmentVariable("HOST_DATA") ?? Path.Combine(HostDir, "data");
 			Directory.CreateDirectory(dataDir);
 			EngineHost.Init(dataDir, Path.Combine(AppContext.BaseDirectory, "Resources"));
+			Scenes.Reset();
 			EngineHost.SceneBuilder = Scenes.Build;
+			// A desktop with a network (HOST_OFFLINE=1: none); the servers behind it are the stand-ins'.
+			EngineHost.InternetReachability = Environment.GetEnvironmentVariable("HOST_OFFLINE") == "1"
+				? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
 			EngineHost.RunBeforeSceneLoad(typeof(GameDirector).Assembly);
 			Scenes.SetUpDirector();
 			EngineHost.LoadFirstScene("firstloader");
@@ -54,12 +67,15 @@ namespace Host
 					break;
 				}
 				case "back": EngineHost.PressKey(KeyCode.Escape); EngineHost.RunFrames(1); break;
+				case "background": EngineHost.ApplicationPause(true); EngineHost.RunFrames(1); break;
+				case "foreground": EngineHost.ApplicationPause(false); EngineHost.RunFrames(1); break;
 				case "wait": EngineHost.RunSeconds(float.Parse(rest, CultureInfo.InvariantCulture)); break;
 				case "frames": EngineHost.RunFrames(int.Parse(rest)); break;
+				case "sleep": Sleep(float.Parse(rest, CultureInfo.InvariantCulture)); break;
 				case "screen": o.Append(Screen()); break;
 				case "buttons": o.Append(Buttons()); break;
 				case "log": break;
-				case "quit": Application.Quit(); break;
+				case "quit": break;
 				default: o.AppendLine("unknown command: " + cmd); break;
 				}
 			} catch (Exception e) {
@@ -156,6 +172,17 @@ namespace Host
 			if (shown != null && shown.GetComponent<Text>() != null) shown.GetComponent<Text>().text = text;
 			f.onEndEdit.Invoke(text);
 			return "set " + path + " " + text;
+		}
+
+		// Frames paced by the wall clock, for the code that times itself with DateTime (PVP match, hearts, gift).
+		static void Sleep(float seconds)
+		{
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			for (int n = 1; clock.Elapsed.TotalSeconds < seconds; n++) {
+				EngineHost.Frame();
+				int ahead = (int)(n * 1000 / 60.0 - clock.Elapsed.TotalMilliseconds);
+				if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+			}
 		}
 
 		// Mouse down at a, a few frames of moving to b, a short hold, release at b.

@@ -1,12 +1,15 @@
-// The start: `dotnet run --project host [-- --data DIR]` (or env HOST_DATA; default host's output folder /data).
+// The start: `dotnet run --project host [-- --data DIR] [--lang Korean]` (data: or env HOST_DATA, default the host's output
+// folder /data; lang: the system language, a UnityEngine.SystemLanguage name).
 // Commands on standard input, one a line; each prints its result and the game's new log lines:
 //   click <path>            press the Button (runs its OnClick entries) or flip the Toggle at <path>, if active and interactable
 //   set <path> <text>       type <text> into the InputField at <path> and end the edit
 //   drag x1 y1 x2 y2        screen pixels: mouse down at 1, move over 6 frames, release at 2 (aim and shoot)
 //   back                    the back key (KeyCode.Escape) for one frame
 //   wait <seconds>          run that much game time (60 frames a second);  frames <n>: run n frames
+//   sleep <seconds>         the same, paced by the wall clock (the code's DateTime timers: PVP match, hearts, gift)
 //   screen                  texts of the active UI objects by path, sliders, brick labels;  buttons: active buttons
 //   show <path>             activate an object (the editor's checkbox; e.g. CanvasSettingChange)
+//   background / foreground the app leaves to another one (an ad, a web page) and comes back (OnApplicationPause)
 //   log                     only the new log lines;  quit
 // A <path> is an object path as GameObject.Find takes it ("ui_main/ButtonStart"); a dialog may omit "(Clone)".
 using System;
@@ -19,18 +22,22 @@ namespace Host
 		static int Main(string[] args)
 		{
 			string data = null;
-			for (int i = 0; i + 1 < args.Length; i++) if (args[i] == "--data") data = args[i + 1];
+			for (int i = 0; i + 1 < args.Length; i++) {
+				if (args[i] == "--data") data = args[i + 1];
+				if (args[i] == "--lang") UnityEngine.EngineHost.SystemLanguage = (UnityEngine.SystemLanguage)Enum.Parse(typeof(UnityEngine.SystemLanguage), args[i + 1]);
+			}
 			TextWriter stdout = Console.Out;
-			Console.SetOut(TextWriter.Null);  // the log reaches the player through Run's output
+			UnityEngine.EngineHost.EchoToConsole = false;  // the log reaches the player through Run's output
 			var game = new Game();
 			game.Boot(data);
 			stdout.Write(game.NewLog());
 			stdout.Write(game.Screen());
 			string line;
 			while ((line = Console.In.ReadLine()) != null) {
-				stdout.Write(game.Run(line));
+				string output = game.Run(line);
+				stdout.Write(output);
 				stdout.Flush();
-				if (line.Trim() == "quit") break;
+				if (line.Trim() == "quit" || output.Contains("[APP] Quit")) break;  // the player closed it, or the game quit
 			}
 			return 0;
 		}

@@ -13,7 +13,7 @@ namespace Host
 			Roots.Clear();
 			switch (scene) {
 			case "firstloader": FirstLoader(); break;
-			case "main": Main(); break;
+			case "main": MainMenu(); break;
 			case "play": Play(); break;
 			case "play99balls": Play99("99balls", 11, 13); break;
 			case "playbrickart": Play99("brickart", 28, 36); break;
@@ -22,6 +22,13 @@ namespace Host
 			case "playpvp": PlayPvp(); break;
 			default: Debug.LogWarning("host: no scene " + scene); break;
 			}
+		}
+
+		public static void Reset()
+		{
+			dialogs.Clear();
+			board = null;
+			notationPref = hitEffect1 = hitEffect2 = null;
 		}
 
 		// The director's inspector values in the first scene: the loading overlay and the reward celebration.
@@ -36,6 +43,9 @@ namespace Host
 			Spr(cong, "BallShapeGroup/BallShape");
 			Add<SpriteRenderer>(Make(cong, "BallShapeGroup")).sprite = Blank;
 			gd.CongPref = cong;
+			GameObject toast = Prefab("CanvasToast", true, typeof(Canvas));
+			Txt(toast, "Text");
+			EngineHost.RegisterResource("RaldaNo/CanvasToast", toast);
 		}
 
 		static Camera MainCamera()
@@ -64,7 +74,7 @@ namespace Host
 			Add<FirstSceneLoader>(c, f => f.slider = Add<Slider>(Make(c, "Slider")));
 		}
 
-		static void Main()
+		static void MainMenu()
 		{
 			MainCamera();
 			DialogManager();

@@ -13,8 +13,6 @@ namespace UnityEngine
 	{
 		readonly byte[] _bytes;
 		string _text;
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { _text = text; _bytes = Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] bytes) { _bytes = bytes; }
 		public string text { get { return _text ?? (_text = new StreamReader(new MemoryStream(_bytes), Encoding.UTF8, true).ReadToEnd()); } }
 		public byte[] bytes { get { return _bytes; } }
@@ -32,7 +30,7 @@ namespace UnityEngine
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-		public static Object Load(string path, Type systemTypeInstance)
+		static Object Load(string path, Type systemTypeInstance)
 		{
 			Object r;
 			if (registered.TryGetValue(path, out r) && r != null && systemTypeInstance.IsInstanceOfType(r)) return r;
@@ -88,22 +86,11 @@ namespace UnityEngine
 			}
 		};
 		public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, options); }
-		public static object FromJson(string json, Type type) { return JsonSerializer.Deserialize(json, type, options); }
-		public static string ToJson(object obj, bool prettyPrint = false)
-		{
-			return JsonSerializer.Serialize(obj, obj.GetType(), new JsonSerializerOptions(options) { WriteIndented = prettyPrint });
-		}
+		public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), options); }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public readonly float height; public SpaceAttribute(float height = 8f) { this.height = height; } }
-	[AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute { internal readonly Type[] types; public RequireComponent(params Type[] types) { this.types = types; } }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 }

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine.SceneManagement;
@@ -19,14 +18,12 @@ namespace UnityEngine
 		public static SystemLanguage SystemLanguage = SystemLanguage.English;
 		public static NetworkReachability InternetReachability = NetworkReachability.NotReachable;
 		public static string Version = "1.0";
-		public static bool QuitRequested;
 
 		internal static string persistentDataPath = "", resourcesPath = "";
 		internal static string activeScene = "";
 		// Live scene GameObjects (prefabs/assets excluded), in creation order.
 		internal static readonly List<GameObject> Objects = new List<GameObject>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<Component> live = new List<Component>(), toStart = new List<Component>(), deferred = new List<Component>();
 		static readonly List<KeyValuePair<Object, double>> toDestroy = new List<KeyValuePair<Object, double>>();
 		internal static readonly List<AsyncOperation> loads = new List<AsyncOperation>();
@@ -36,17 +33,15 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 		internal const float FrameTime = 1f / 60f;
 
-		internal class Invocation { public MonoBehaviour owner; public string method; public double due; public float rate; }
-
 		public static void Init(string persistentDataPath, string resourcesPath)
 		{
 			EngineHost.persistentDataPath = persistentDataPath;
 			EngineHost.resourcesPath = resourcesPath;
 			Directory.CreateDirectory(persistentDataPath);
-			Objects.Clear(); coroutines.Clear(); invokes.Clear(); live.Clear(); toStart.Clear(); deferred.Clear();
+			Objects.Clear(); coroutines.Clear(); live.Clear(); toStart.Clear(); deferred.Clear();
 			toDestroy.Clear(); loads.Clear(); mouse.Clear(); keys.Clear();
 			lock (Log) Log.Clear();
-			deferDepth = 0; fixedAcc = 0; activeScene = ""; QuitRequested = false;
+			deferDepth = 0; fixedAcc = 0; activeScene = "";
 			Time.Reset();
 			Input.Reset();
 			Resources.Reset();
@@ -120,10 +115,8 @@ namespace UnityEngine
 			FlushStart();
 			Each(c => c._update);
 			Resume(Phase.Update);
-			RunInvokes();
 			Each(c => c._lateUpdate);
 			Each(c => c._onGUI);
-			Resume(Phase.EndOfFrame);
 			SceneLoads();
 			Destroys();
 			live.RemoveAll(c => c._destroyed);
@@ -153,16 +146,6 @@ namespace UnityEngine
 					c._started = true;
 					Call(c, Msgs(c.GetType()).Start);
 				}
-			}
-		}
-
-		static void RunInvokes()
-		{
-			foreach (Invocation i in invokes.ToArray()) {
-				if (i.owner._destroyed) { invokes.Remove(i); continue; }
-				if (i.due > Time._time + 1e-9 || !i.owner._go.activeInHierarchy) continue;
-				if (i.rate > 0) i.due += i.rate; else invokes.Remove(i);
-				Call(i.owner, Message(i.owner.GetType(), i.method));
 			}
 		}
 
@@ -373,7 +356,7 @@ namespace UnityEngine
 
 		// ---- coroutines ----
 
-		enum Phase { Fixed, Update, EndOfFrame }
+		enum Phase { Fixed, Update }
 		static void Resume(Phase phase)
 		{
 			foreach (Coroutine co in coroutines.ToArray()) {
@@ -382,7 +365,6 @@ namespace UnityEngine
 				object w = co.wait;
 				bool ready;
 				if (w is WaitForFixedUpdate) ready = phase == Phase.Fixed;
-				else if (w is WaitForEndOfFrame) ready = phase == Phase.EndOfFrame;
 				else if (phase != Phase.Update || co.frame > Time.frameCount) ready = false;
 				else if (w is WaitForSeconds) ready = Time._time + 1e-9 >= co.until;
 				else if (w is AsyncOperation) ready = ((AsyncOperation)w).isDone;
@@ -417,16 +399,10 @@ namespace UnityEngine
 
 		// ---- Instantiate ----
 
-		internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? pos, Quaternion? rot)
+		internal static Object Clone(Object original, Transform parent, Vector3? pos, Quaternion? rot)
 		{
 			if ((object)original == null || original._destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject src = original as GameObject ?? (original as Component)?._go;
-			if (src == null) {
-				Object copy = (Object)New(original.GetType());
-				CopyFields(original, copy, new Dictionary<Object, Object>());
-				copy._name = original._name + "(Clone)";
-				return copy;
-			}
+			GameObject src = original as GameObject ?? ((Component)original)._go;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			List<Component> order = new List<Component>();
 			BeginDefer();
@@ -442,7 +418,7 @@ namespace UnityEngine
 					if (parent._go._asset) MakeAsset(root);
 				}
 				if (pos.HasValue) { rt.position = pos.Value; rt.rotation = rot.Value; }
-				else if (worldSpace || parent == null) { rt.position = wp; rt.rotation = wr; }
+				else if (parent == null) { rt.position = wp; rt.rotation = wr; }
 				foreach (KeyValuePair<Object, Object> p in map) if (p.Key is Component) CopyFields(p.Key, p.Value, map);
 				foreach (Component c in order) TryAwake(c);
 			} finally { EndDefer(); }

@@ -1,7 +1,6 @@
-// Stand-in for UnityEngine (Unity engine): GameObject — components, active state, tags, Find, SendMessage.
+// Stand-in for UnityEngine (Unity engine): GameObject — components, active state, tags, Find.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -15,10 +14,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, typeof(Transform), true) { }
-		public GameObject(string name, params Type[] components) : this(name, typeof(Transform), true)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 		internal GameObject(string name, Type transformType, bool awake)
 		{
 			_name = name;
@@ -32,7 +27,6 @@ namespace UnityEngine
 		public Transform transform { get { return _transform; } }
 		public GameObject gameObject { get { return this; } }
 		public string tag { get { return _tag; } set { _tag = value; } }
-		public bool CompareTag(string tag) { return _tag == tag; }
 		public bool activeSelf { get { return _active; } }
 		public bool activeInHierarchy {
 			get {
@@ -80,49 +74,36 @@ namespace UnityEngine
 			foreach (Component c in _comps) if (c is T) r.Add((T)(object)c);
 			return r.ToArray();
 		}
-		public T GetComponentInChildren<T>(bool includeInactive = false)
+		// Active objects only, as Unity's overloads without includeInactive.
+		public T GetComponentInChildren<T>()
 		{
-			T[] a = Collect<T>(includeInactive, true);
+			T[] a = Collect<T>(true);
 			return a.Length > 0 ? a[0] : default(T);
 		}
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Collect<T>(includeInactive, false); }
-		public T GetComponentInParent<T>(bool includeInactive = false)
+		public T[] GetComponentsInChildren<T>() { return Collect<T>(false); }
+		public T GetComponentInParent<T>()
 		{
 			for (Transform t = _transform; t != null; t = t._parent) {
-				if (!includeInactive && !t._go.activeInHierarchy) continue;
+				if (!t._go.activeInHierarchy) continue;
 				T c = t._go.GetComponent<T>();
 				if (c != null) return c;
 			}
 			return default(T);
 		}
 
-		T[] Collect<T>(bool includeInactive, bool first)
+		T[] Collect<T>(bool first)
 		{
 			List<T> r = new List<T>();
-			Collect(this, includeInactive || activeInHierarchy, includeInactive, first, r);
+			if (activeInHierarchy) Collect(this, first, r);
 			return r.ToArray();
 		}
-		static void Collect<T>(GameObject g, bool active, bool includeInactive, bool first, List<T> r)
+		static void Collect<T>(GameObject g, bool first, List<T> r)
 		{
-			if (!active) return;
 			foreach (Component c in g._comps) if (c is T) { r.Add((T)(object)c); if (first) return; }
 			foreach (Transform ch in g._transform._children.ToArray()) {
-				Collect(ch._go, includeInactive || ch._go._active, includeInactive, first, r);
+				if (ch._go._active) Collect(ch._go, first, r);
 				if (first && r.Count > 0) return;
 			}
-		}
-
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool found = false;
-			foreach (Component c in _comps.ToArray()) {
-				MethodInfo m = EngineHost.Message(c.GetType(), methodName);
-				if (m == null) continue;
-				found = true;
-				EngineHost.Call(c, m, value);
-			}
-			if (!found && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
 		// Active scene objects only; "a/b" walks the hierarchy from an object named "a", "/a/b" from a root.
@@ -146,7 +127,5 @@ namespace UnityEngine
 			foreach (GameObject g in EngineHost.Objects) if (!g._destroyed && g._tag == tag && g.activeInHierarchy) r.Add(g);
 			return r.ToArray();
 		}
-		public static GameObject FindWithTag(string tag) { GameObject[] a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 	}
 }

@@ -32,21 +32,13 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object exists) { return exists != null; }
 
-		public static Object Instantiate(Object original) { return EngineHost.Clone(original, null, false, null, null); }
-		public static Object Instantiate(Object original, Transform parent) { return EngineHost.Clone(original, parent, false, null, null); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return EngineHost.Clone(original, parent, instantiateInWorldSpace, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return EngineHost.Clone(original, null, false, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return EngineHost.Clone(original, parent, false, position, rotation); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)EngineHost.Clone(original, null, false, null, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)EngineHost.Clone(original, parent, false, null, null); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)EngineHost.Clone(original, parent, worldPositionStays, null, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)EngineHost.Clone(original, null, false, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)EngineHost.Clone(original, parent, false, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)EngineHost.Clone(original, null, null, null); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)EngineHost.Clone(original, parent, null, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)EngineHost.Clone(original, null, position, rotation); }
 
 		public static void Destroy(Object obj, float t = 0f) { EngineHost.DestroyLater(obj, t); }
 		[Obsolete("use Object.Destroy")]
 		public static void DestroyObject(Object obj, float t = 0f) { EngineHost.DestroyLater(obj, t); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) { EngineHost.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -56,10 +48,8 @@ namespace UnityEngine
 			g._persistent = true;
 		}
 
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object FindObjectOfType(Type type) { Object[] a = Find(type, true); return a.Length > 0 ? a[0] : null; }
+		public static T FindObjectOfType<T>() where T : Object { Object[] a = Find(typeof(T), true); return a.Length > 0 ? (T)a[0] : null; }
 		public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(Find(typeof(T), false), o => (T)o); }
-		public static Object[] FindObjectsOfType(Type type) { return Find(type, false); }
 
 		static Object[] Find(Type type, bool first)
 		{
@@ -74,8 +64,6 @@ namespace UnityEngine
 		}
 	}
 
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 	public class Component : Object
 	{
 		internal GameObject _go;
@@ -86,15 +74,13 @@ namespace UnityEngine
 		public GameObject gameObject { get { return _go; } }
 		public Transform transform { get { return _go?._transform; } }
 		public string tag { get { return _go.tag; } set { _go.tag = value; } }
-		public bool CompareTag(string tag) { return _go.tag == tag; }
 
 		public T GetComponent<T>() { return _go.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return _go.GetComponent(type); }
 		public T[] GetComponents<T>() { return _go.GetComponents<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return _go.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _go.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>(bool includeInactive = false) { return _go.GetComponentInParent<T>(includeInactive); }
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _go.SendMessage(methodName, value, options); }
+		public T GetComponentInChildren<T>() { return _go.GetComponentInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>() { return _go.GetComponentsInChildren<T>(); }
+		public T GetComponentInParent<T>() { return _go.GetComponentInParent<T>(); }
 	}
 
 	public class Behaviour : Component
@@ -123,13 +109,5 @@ namespace UnityEngine
 			EngineHost.Step(co);
 			return co;
 		}
-		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in EngineHost.coroutines) if (c.owner == (object)this && c.root == routine) c.done = true; }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
-
-		public void Invoke(string methodName, float time) { EngineHost.invokes.Add(new EngineHost.Invocation { owner = this, method = methodName, due = Time._time + time }); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.invokes.Add(new EngineHost.Invocation { owner = this, method = methodName, due = Time._time + time, rate = repeatRate }); }
-		public void CancelInvoke() { EngineHost.invokes.RemoveAll(i => i.owner == (object)this); }
-		public void CancelInvoke(string methodName) { EngineHost.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
 	}
 }

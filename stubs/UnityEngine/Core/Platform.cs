@@ -15,23 +15,18 @@ namespace UnityEngine
 		Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
 		Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
 	}
-	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32 }
+	public enum KeyCode { None = 0, Escape = 27 }
 
 	public static class Application
 	{
 		public static string persistentDataPath { get { return EngineHost.persistentDataPath; } }
-		public static string dataPath { get { return Path.GetDirectoryName(EngineHost.resourcesPath.TrimEnd('/', '\\')); } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
 		public static string version { get { return EngineHost.Version; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static SystemLanguage systemLanguage { get { return EngineHost.SystemLanguage; } }
 		public static NetworkReachability internetReachability { get { return EngineHost.InternetReachability; } }
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static void OpenURL(string url) { EngineHost.Append("[APP] OpenURL " + url); }
-		public static void Quit() { EngineHost.QuitRequested = true; EngineHost.Append("[APP] Quit"); }
+		public static void Quit() { EngineHost.Append("[APP] Quit"); }
 	}
 
 	public static class SystemInfo
@@ -56,7 +51,6 @@ namespace UnityEngine
 	{
 		public static int width { get { return 1080; } }
 		public static int height { get { return 1920; } }
-		public static float dpi { get { return 420f; } }
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 	}
@@ -73,12 +67,9 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get { return EngineHost.FrameTime; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
-		public static float time { get { return (float)(_inFixed ? _fixedTime : _time); } }
-		public static float fixedTime { get { return (float)_fixedTime; } }
 		public static float unscaledTime { get { return (float)_unscaled; } }
-		public static float realtimeSinceStartup { get { return (float)_unscaled; } }
 		public static float timeScale { get; set; } = 1f;
-		public static int frameCount { get; internal set; }
+		internal static int frameCount;
 	}
 
 	// Fed by EngineHost.SetMouse / PressKey; the state holds for a whole frame.
@@ -95,25 +86,16 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return button == 0 && _down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && _up; }
 		public static bool GetKeyDown(KeyCode key) { return _keys.Contains(key); }
-		public static bool GetKey(KeyCode key) { return _keys.Contains(key); }
 	}
 
 	public static class Debug
 	{
 		public static bool isDebugBuild { get { return false; } }
 		public static void Log(object message) { EngineHost.Append("[LOG] " + Text(message)); }
-		public static void Log(object message, Object context) { Log(message); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogWarning(object message) { EngineHost.Append("[WARN] " + Text(message)); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
 		public static void LogError(object message) { EngineHost.Append("[ERR] " + Text(message)); }
-		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void LogException(Exception exception) { LogError(exception); }
-		public static void LogException(Exception exception, Object context) { LogError(exception); }
-		public static void Assert(bool condition, object message = null) { if (!condition) LogError("Assertion failed" + (message != null ? ": " + message : "")); }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
 		static string Text(object o) { return o == null ? "Null" : o.ToString(); }
 	}
 }

@@ -22,14 +22,10 @@ namespace UnityEngine.SceneManagement
 	{
 		internal string _name;
 		public string name { get { return _name; } }
-		public int buildIndex { get { return SceneManager.BuildScenes.IndexOf(_name); } }
 	}
 
 	public static class SceneManager
 	{
-		// Scene names in build order, for Scene.buildIndex (set by the host if wanted).
-		public static readonly System.Collections.Generic.List<string> BuildScenes = new System.Collections.Generic.List<string>();
-
 		public static Scene GetActiveScene() { return new Scene { _name = EngineHost.activeScene }; }
 
 		// Both load at the end of the frame; the async one reports 0.9 until activation is allowed.

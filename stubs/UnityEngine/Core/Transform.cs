@@ -1,12 +1,11 @@
 // Stand-in for UnityEngine (Unity engine): Transform — hierarchy with sibling order, local/world position, rotation, scale.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public enum Space { World, Self }
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform _parent;
 		internal readonly List<Transform> _children = new List<Transform>();
@@ -17,7 +16,6 @@ namespace UnityEngine
 		protected internal Transform() { }
 
 		public Vector3 localPosition { get { return _lp; } set { _lp = value; } }
-		public Quaternion localRotation { get { return _lr; } set { _lr = value; } }
 		public Vector3 localScale { get { return _ls; } set { _ls = value; } }
 		public Vector3 position {
 			get { return _parent == null ? _lp : _parent.TransformPoint(_lp); }
@@ -28,7 +26,6 @@ namespace UnityEngine
 			set { _lr = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return _lr.eulerAngles; } set { _lr = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return _parent == null ? _ls : Vector3.Scale(_parent.lossyScale, _ls); } }
 
 		public Vector3 TransformPoint(Vector3 p)
@@ -41,25 +38,16 @@ namespace UnityEngine
 			Vector3 q = Quaternion.Inverse(_lr) * ((_parent == null ? p : _parent.InverseTransformPoint(p)) - _lp);
 			return new Vector3(Div(q.x, _ls.x), Div(q.y, _ls.y), Div(q.z, _ls.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
 		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
 		{
 			position += relativeTo == Space.Self ? rotation * translation : translation;
 		}
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-		{
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) _lr = _lr * q; else rotation = q * rotation;
-		}
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) { Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo); }
+		public void Rotate(Vector3 eulers) { _lr = _lr * Quaternion.Euler(eulers); }
+		public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle)); }
 
 		public Transform parent { get { return _parent; } set { SetParent(value, true); } }
-		public Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
-		public int childCount { get { return _children.Count; } }
-		public Transform GetChild(int index) { return _children[index]; }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -80,7 +68,6 @@ namespace UnityEngine
 			if (p != null && p._go._asset && !_go._asset) EngineHost.MakeAsset(_go);
 			else if (!_go._asset && wasActive != _go.activeInHierarchy) EngineHost.ActiveChanged(_go, !wasActive);
 		}
-		public void DetachChildren() { foreach (Transform c in _children.ToArray()) c.SetParent(null); }
 
 		public int GetSiblingIndex() { return _parent == null ? 0 : _parent._children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
@@ -90,8 +77,6 @@ namespace UnityEngine
 			l.Remove(this);
 			l.Insert(Mathf.Clamp(index, 0, l.Count), this);
 		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		// "a/b/c": each step a direct child by name, inactive ones included.
 		public Transform Find(string n)
@@ -105,7 +90,5 @@ namespace UnityEngine
 			}
 			return t;
 		}
-
-		public IEnumerator GetEnumerator() { for (int i = 0; i < _children.Count; i++) yield return _children[i]; }
 	}
 }

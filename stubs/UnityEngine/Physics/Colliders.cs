@@ -12,9 +12,7 @@ namespace UnityEngine
 		internal readonly int serial = ++serials;
 
 		[SerializeField] Vector2 m_Offset;
-		[SerializeField] bool m_IsTrigger;
 		public Vector2 offset { get { return m_Offset; } set { m_Offset = value; } }
-		public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
 
 		void OnEnable() { if (!live.Contains(this)) live.Add(this); }
 		void OnDisable() { live.Remove(this); Physics2D.Gone(this); }
@@ -30,10 +28,9 @@ namespace UnityEngine
 
 		// Distance from p to the surface (<= 0 inside).
 		internal abstract float Dist(Vector2 p);
-		// Sweeps a circle of radius r from o along unit d; true with travel t, surface normal and contact point.
-		internal abstract bool Sweep(Vector2 o, Vector2 d, float r, out float t, out Vector2 n, out Vector2 pt);
+		// Sweeps a circle of radius r from o along unit d; true with travel t and the surface normal there.
+		internal abstract bool Sweep(Vector2 o, Vector2 d, float r, out float t, out Vector2 n);
 		public abstract Bounds bounds { get; }
-		public bool OverlapPoint(Vector2 p) { return Dist(p) <= 0f; }
 	}
 
 	public class BoxCollider2D : Collider2D
@@ -55,13 +52,10 @@ namespace UnityEngine
 			float outside = new Vector2(Math.Max(dx, 0), Math.Max(dy, 0)).magnitude;
 			return outside + Math.Min(Math.Max(dx, dy), 0f) - Er;
 		}
-		internal override bool Sweep(Vector2 o, Vector2 d, float r, out float t, out Vector2 n, out Vector2 pt)
+		internal override bool Sweep(Vector2 o, Vector2 d, float r, out float t, out Vector2 n)
 		{
-			Vector2 lo = Local(o), ld = Quaternion.Inverse(Rot) * (Vector3)d, h = Half;
-			float R = r + Er;
-			bool hit = Geometry2D.SweepBox(lo, ld, h, R, out t, out n);
+			bool hit = Geometry2D.SweepBox(Local(o), Quaternion.Inverse(Rot) * (Vector3)d, Half, r + Er, out t, out n);
 			n = Rot * (Vector3)n;
-			pt = o + d * t - n * r;
 			return hit;
 		}
 		public override Bounds bounds
@@ -83,12 +77,11 @@ namespace UnityEngine
 		internal Vector2 Center { get { return ToWorld(offset); } }
 
 		internal override float Dist(Vector2 p) { return (p - Center).magnitude - WorldRadius; }
-		internal override bool Sweep(Vector2 o, Vector2 d, float r, out float t, out Vector2 n, out Vector2 pt)
+		internal override bool Sweep(Vector2 o, Vector2 d, float r, out float t, out Vector2 n)
 		{
 			Vector2 c = Center;
 			bool hit = Geometry2D.RayCircle(o, d, c, r + WorldRadius, out t);
 			n = hit ? (o + d * t - c).normalized : Vector2.zero;
-			pt = c + n * WorldRadius;
 			return hit;
 		}
 		public override Bounds bounds { get { float w = WorldRadius * 2f; return new Bounds(Center, new Vector3(w, w, 0)); } }
@@ -100,7 +93,6 @@ namespace UnityEngine
 		[SerializeField] float m_EdgeRadius;
 		public Vector2[] points { get { return (Vector2[])m_Points.Clone(); } set { m_Points = (Vector2[])value.Clone(); } }
 		public float edgeRadius { get { return m_EdgeRadius; } set { m_EdgeRadius = value; } }
-		public int pointCount { get { return m_Points.Length; } }
 
 		Vector2[] World()
 		{
@@ -114,16 +106,15 @@ namespace UnityEngine
 			for (int i = 0; i + 1 < w.Length; i++) best = Math.Min(best, (p - Geometry2D.Closest(p, w[i], w[i + 1])).magnitude);
 			return best - m_EdgeRadius * MaxScale;
 		}
-		internal override bool Sweep(Vector2 o, Vector2 d, float r, out float t, out Vector2 n, out Vector2 pt)
+		internal override bool Sweep(Vector2 o, Vector2 d, float r, out float t, out Vector2 n)
 		{
 			Vector2[] w = World(); float R = r + m_EdgeRadius * MaxScale;
-			t = float.PositiveInfinity; n = Vector2.zero; pt = Vector2.zero;
+			t = float.PositiveInfinity; n = Vector2.zero;
 			for (int i = 0; i + 1 < w.Length; i++) {
 				float ti; Vector2 ni;
 				if (Geometry2D.SweepSegment(o, d, w[i], w[i + 1], R, out ti, out ni) && ti < t) { t = ti; n = ni; }
 			}
 			if (float.IsPositiveInfinity(t)) { t = 0; return false; }
-			pt = o + d * t - n * r;
 			return true;
 		}
 		public override Bounds bounds

@@ -11,38 +11,29 @@ namespace UnityEngine
 	{
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "BallBouncingLayer", "BallBouncingLayer2" };
 		int m_Mask;
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
 		public static implicit operator int(LayerMask m) { return m.m_Mask; }
 		public static implicit operator LayerMask(int i) { return new LayerMask { m_Mask = i }; }
 		public static int NameToLayer(string name) { return string.IsNullOrEmpty(name) ? -1 : Array.IndexOf(names, name); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
-		public static int GetMask(params string[] layers) { int m = 0; foreach (string n in layers) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
 	}
 
 	public struct RaycastHit2D
 	{
 		public Vector2 centroid { get; set; }
-		public Vector2 point { get; set; }
 		public Vector2 normal { get; set; }
 		public float distance { get; set; }
-		public float fraction { get; set; }
 		public Collider2D collider { get; internal set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public static implicit operator bool(RaycastHit2D h) { return h.collider != null; }
 	}
 
 	public class Collision2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Collider2D otherCollider { get; internal set; }
 		public GameObject gameObject { get; internal set; }
-		public Transform transform { get { return gameObject != null ? gameObject.transform : null; } }
 	}
 
 	public static class Physics2D
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		public const int AllLayers = -1;
 
 		public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
@@ -55,11 +46,6 @@ namespace UnityEngine
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			RaycastHit2D[] h = Cast(origin, 0f, direction, distance, layerMask);
-			return h.Length > 0 ? h[0] : new RaycastHit2D();
-		}
-		public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit2D[] h = Cast(origin, radius, direction, distance, layerMask);
 			return h.Length > 0 ? h[0] : new RaycastHit2D();
 		}
 
@@ -79,12 +65,11 @@ namespace UnityEngine
 			List<RaycastHit2D> hits = new List<RaycastHit2D>();
 			foreach (Collider2D c in Live()) {
 				if ((mask & (1 << c.gameObject.layer)) == 0) continue;
-				float t, dist = c.Dist(o); Vector2 n, pt;
+				float t, dist = c.Dist(o); Vector2 n;
 				if (dist < r || (r == 0f && dist <= 0f)) {
-					hits.Add(new RaycastHit2D { collider = c, centroid = o, point = o, normal = -d, distance = 0f, fraction = 0f });
-				} else if (d != Vector2.zero && c.Sweep(o, d, r, out t, out n, out pt) && t <= maxDist) {
-					hits.Add(new RaycastHit2D { collider = c, centroid = o + d * t, point = pt, normal = n, distance = t,
-						fraction = float.IsInfinity(maxDist) ? 0f : t / maxDist });
+					hits.Add(new RaycastHit2D { collider = c, centroid = o, normal = -d, distance = 0f });
+				} else if (d != Vector2.zero && c.Sweep(o, d, r, out t, out n) && t <= maxDist) {
+					hits.Add(new RaycastHit2D { collider = c, centroid = o + d * t, normal = n, distance = t });
 				}
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
@@ -126,26 +111,21 @@ namespace UnityEngine
 
 		static void Send(Collider2D a, Collider2D b, string phase)
 		{
-			bool trigger = a.isTrigger || b.isTrigger;
-			string msg = (trigger ? "OnTrigger" : "OnCollision") + phase + "2D";
 			GameObject ga = a.gameObject, gb = b.gameObject;
-			ComponentMessages.Send(ga, msg, trigger ? (object)b : new Collision2D { collider = b, otherCollider = a, gameObject = gb });
-			ComponentMessages.Send(gb, msg, trigger ? (object)a : new Collision2D { collider = a, otherCollider = b, gameObject = ga });
+			ComponentMessages.Send(ga, "OnCollision" + phase + "2D", new Collision2D { collider = b, gameObject = gb });
+			ComponentMessages.Send(gb, "OnCollision" + phase + "2D", new Collision2D { collider = a, gameObject = ga });
 		}
 	}
 
-	// Calls a message by name on every MonoBehaviour of a GameObject, through the core's dispatch; argFor picks
-	// the argument from the method's parameter type (animation events).
+	// Calls a message by name (with arg when it takes one) on every MonoBehaviour of a GameObject, through the core's dispatch.
 	static class ComponentMessages
 	{
-		internal static void Send(GameObject go, string name, object arg, Func<Type, object> argFor = null)
+		internal static void Send(GameObject go, string name, object arg)
 		{
 			if ((object)go == null) return;
 			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>()) {
 				MethodInfo m = EngineHost.Message(mb.GetType(), name);
-				if (m == null) continue;
-				ParameterInfo[] ps = m.GetParameters();
-				EngineHost.Call(mb, m, argFor != null && ps.Length == 1 ? argFor(ps[0].ParameterType) : arg);
+				if (m != null) EngineHost.Call(mb, m, arg);
 			}
 		}
 	}

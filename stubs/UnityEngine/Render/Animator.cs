@@ -1,14 +1,13 @@
-// Stand-in for UnityEngine (Unity engine): Animator playing the clips of its controller (time, events, curves).
+// Stand-in for UnityEngine (Unity engine): Animator playing its controller's clips (first clip from 0 on enable; time += Time.deltaTime * speed).
 // Host gives clips as data: new RuntimeAnimatorController { animationClips = new[] { clip } }, clip = new AnimationClip { name, length, wrapMode };
-// clip.AddEvent(new AnimationEvent { time, functionName, intParameter/floatParameter/stringParameter }); clip.SetCurve("", typeof(Transform), "localPosition.z", AnimationCurve.Linear(0, 0, len, 10)).
-// The first clip plays from 0 on enable; Play(name or hash, layer, normalizedTime) switches clip; time advances by Time.deltaTime * speed.
+// clip.AddEvent(new AnimationEvent { time, functionName, intParameter }); clip.SetCurve("", typeof(Transform), "localPosition.z", AnimationCurve.Linear(0, 0, len, 10)).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
 	[Serializable]
 	public struct Keyframe
@@ -41,10 +40,8 @@ namespace UnityEngine
 	public class AnimationEvent
 	{
 		public float time;
-		public string functionName = "", stringParameter = "";
+		public string functionName = "";
 		public int intParameter;
-		public float floatParameter;
-		public Object objectReferenceParameter;
 	}
 
 	public class AnimationClip : Object
@@ -52,10 +49,8 @@ namespace UnityEngine
 		internal List<AnimationEvent> evts = new List<AnimationEvent>();
 		internal Dictionary<string, AnimationCurve> curves = new Dictionary<string, AnimationCurve>();
 		public float length { get; set; }
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
-		public bool isLooping { get { return wrapMode == WrapMode.Loop; } }
-		public AnimationEvent[] events { get { return evts.ToArray(); } set { evts = new List<AnimationEvent>(value); } }
+		internal bool isLooping { get { return wrapMode == WrapMode.Loop; } }
 		public void AddEvent(AnimationEvent e) { evts.Add(e); }
 		// Curves on the animated object itself (relativePath ""): localPosition.x, .y, .z.
 		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { curves[propertyName] = curve; }
@@ -68,15 +63,10 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		internal int hash, shortHash;
-		internal float len, norm;
+		internal int hash;
+		internal float len;
 		public int fullPathHash { get { return hash; } }
-		public int shortNameHash { get { return shortHash; } }
-		public int nameHash { get { return hash; } }
-		public float normalizedTime { get { return norm; } }
 		public float length { get { return len; } }
-		public float speed { get { return 1f; } }
-		public bool IsName(string name) { int h = Animator.StringToHash(name); return h == hash || h == shortHash; }
 	}
 
 	public class Animator : Behaviour
@@ -95,7 +85,7 @@ namespace UnityEngine
 			set { m_Controller = value; Reset(); }
 		}
 
-		public static int StringToHash(string name)
+		static int StringToHash(string name)
 		{
 			unchecked {
 				uint h = 2166136261;
@@ -112,7 +102,6 @@ namespace UnityEngine
 			time = 0f; inclusive = true; version++;
 		}
 
-		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(StringToHash(stateName), layer, normalizedTime); }
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{
 			AnimationClip c = m_Controller == null ? null : m_Controller.animationClips.FirstOrDefault(x => FullHash(x) == stateNameHash || StringToHash(x.name) == stateNameHash);
@@ -124,8 +113,7 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			if (clip == null) return new AnimatorStateInfo();
-			return new AnimatorStateInfo { hash = FullHash(clip), shortHash = StringToHash(clip.name), len = clip.length,
-				norm = clip.length > 0 ? time / clip.length : 0f };
+			return new AnimatorStateInfo { hash = FullHash(clip), len = clip.length };
 		}
 
 		// Ticks once per frame (the core sends Update to every Behaviour).
@@ -163,11 +151,6 @@ namespace UnityEngine
 			transform.localPosition = p;
 		}
 
-		void Fire(AnimationEvent e)
-		{
-			ComponentMessages.Send(gameObject, e.functionName, null, t =>
-				t == typeof(int) ? (object)e.intParameter : t == typeof(float) ? (object)e.floatParameter :
-				t == typeof(string) ? e.stringParameter : t == typeof(AnimationEvent) ? (object)e : e.objectReferenceParameter);
-		}
+		void Fire(AnimationEvent e) { ComponentMessages.Send(gameObject, e.functionName, e.intParameter); }
 	}
 }

@@ -8,10 +8,8 @@ namespace UnityEngine
 		static readonly List<Camera> live = new List<Camera>();
 		[SerializeField] float m_OrthographicSize = 5f;
 		[SerializeField] bool m_Orthographic = true;
-		[SerializeField] Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-		public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		// The enabled camera tagged MainCamera, else one named "Main Camera".

@@ -14,9 +14,8 @@ namespace UnityEngine
 	{
 		public Shader shader { get; set; }
 		public Texture mainTexture { get; set; }
-		public Color color { get; set; } = Color.white;
 		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; color = source.color; name = source.name; }
+		public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; name = source.name; }
 	}
 
 	public class Renderer : Component
@@ -29,8 +28,6 @@ namespace UnityEngine
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
 		public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
-		public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
-		public Material sharedMaterial { get { return m_Material; } set { m_Material = value; instanced = false; } }
 		// The first read gives this renderer its own copy, as Unity does.
 		public Material material
 		{
@@ -62,13 +59,10 @@ namespace UnityEngine
 		[SerializeField] Color m_Color = Color.white;
 		[SerializeField] SpriteDrawMode m_DrawMode;
 		[SerializeField] Vector2 m_Size = Vector2.one;
-		[SerializeField] bool m_FlipX, m_FlipY;
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 		public Color color { get { return m_Color; } set { m_Color = value; } }
 		public SpriteDrawMode drawMode { get { return m_DrawMode; } set { m_DrawMode = value; } }
 		public Vector2 size { get { return m_Size; } set { m_Size = value; } }
-		public bool flipX { get { return m_FlipX; } set { m_FlipX = value; } }
-		public bool flipY { get { return m_FlipY; } set { m_FlipY = value; } }
 		public override Bounds bounds
 		{
 			get {
@@ -87,10 +81,7 @@ namespace UnityEngine
 		public Color endColor { get; set; } = Color.white;
 		public float startWidth { get; set; } = 1f;
 		public float endWidth { get; set; } = 1f;
-		public bool useWorldSpace { get; set; } = true;
-		public int positionCount { get { return m_Positions.Length; } set { Array.Resize(ref m_Positions, value); } }
 		public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-		public Vector3 GetPosition(int index) { return m_Positions[index]; }
 	}
 
 	public class ParticleSystem : Component

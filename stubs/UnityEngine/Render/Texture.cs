@@ -6,7 +6,6 @@ using StbImageSharp;
 namespace UnityEngine
 {
 	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture : Object
@@ -14,7 +13,6 @@ namespace UnityEngine
 		public int width { get; protected set; }
 		public int height { get; protected set; }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Clamp;
 	}
 
 	// Pixels are stored row by row from the bottom row up, as Unity does.
@@ -30,7 +28,6 @@ namespace UnityEngine
 		}
 
 		public Color GetPixel(int x, int y) { return px[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
-		public Color[] GetPixels() { return (Color[])px.Clone(); }
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
 		{
 			Color[] r = new Color[blockWidth * blockHeight];
@@ -38,7 +35,6 @@ namespace UnityEngine
 				for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = px[(y + j) * width + x + i];
 			return r;
 		}
-		public Color32[] GetPixels32() { return Array.ConvertAll(px, c => (Color32)c); }
 		public Color GetPixelBilinear(float u, float v)
 		{
 			float fx = u * width - 0.5f, fy = v * height - 0.5f;
@@ -49,13 +45,7 @@ namespace UnityEngine
 		}
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) px[y * width + x] = c; }
 		public void SetPixels(Color[] colors) { Array.Copy(colors, px, Math.Min(colors.Length, px.Length)); }
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++) px[(y + j) * width + x + i] = colors[j * blockWidth + i];
-		}
 		public void Apply() { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
 
 		// Replaces size and pixels with the decoded PNG/JPG; false when the bytes are no image.
 		public bool LoadImage(byte[] data)
@@ -84,7 +74,7 @@ namespace UnityEngine
 		public Rect rect { get; private set; }
 		public Rect textureRect { get { return rect; } }
 		public float pixelsPerUnit { get; private set; }
-		public Vector2 pivot { get; private set; }
+		Vector2 pivot;
 		public Bounds bounds
 		{
 			get {
@@ -93,7 +83,7 @@ namespace UnityEngine
 				return new Bounds(c, new Vector3(size.x, size.y, 0.2f));
 			}
 		}
-		// pivot is normalized (0..1) here; the property gives it in pixels.
+		// pivot is normalized (0..1) here; kept in pixels.
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
 		{
 			return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, pivot = Vector2.Scale(pivot, rect.size), name = texture != null ? texture.name : "" };
