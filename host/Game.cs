@@ -24,7 +24,7 @@ namespace Host
 		}
 
 		// Unity's start: the stand-in's paths and platform, the BeforeSceneLoad methods, then the first scene.
-		public void Boot(string dataDir = null)
+		public void Boot(string dataDir = null, string firstScene = "firstloader")
 		{
 			dataDir = dataDir ?? Environment.GetEnvironmentVariable("HOST_DATA") ?? Path.Combine(HostDir, "data");
 			Directory.CreateDirectory(dataDir);
@@ -34,9 +34,10 @@ namespace Host
 			// A desktop with a network (HOST_OFFLINE=1: none); the servers behind it are the stand-ins'.
 			EngineHost.InternetReachability = Environment.GetEnvironmentVariable("HOST_OFFLINE") == "1"
 				? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+			EngineHost.SetFirstScene(firstScene);
 			EngineHost.RunBeforeSceneLoad(typeof(GameDirector).Assembly);
-			Scenes.SetUpDirector();
-			EngineHost.LoadFirstScene("firstloader");
+			if (GameDirector.Instance != null) Scenes.SetUpDirector();  // none in the "test" scene
+			EngineHost.LoadFirstScene(firstScene);
 			EngineHost.RunFrames(1);
 		}
 
@@ -58,12 +59,14 @@ namespace Host
 				}
 				case "show": {
 					GameObject go = Find(rest);
-					if (go == null) o.AppendLine("no object " + rest); else { go.SetActive(true); EngineHost.RunFrames(1); }
+					if (go == null) o.AppendLine("no object " + rest); else { go.SetActive(true); o.AppendLine("show " + rest); EngineHost.RunFrames(1); }
 					break;
 				}
 				case "drag": {
 					float[] v = rest.Split(' ').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+					EngineHost.MouseButton = v.Length > 4 ? (int)v[4] : 0;
 					Drag(new Vector3(v[0], v[1]), new Vector3(v[2], v[3]));
+					EngineHost.MouseButton = 0;
 					break;
 				}
 				case "back": EngineHost.PressKey(KeyCode.Escape); EngineHost.RunFrames(1); break;
@@ -74,6 +77,8 @@ namespace Host
 				case "sleep": Sleep(float.Parse(rest, CultureInfo.InvariantCulture)); break;
 				case "screen": o.Append(Screen()); break;
 				case "buttons": o.Append(Buttons()); break;
+				case "gui": GUI.PressOnce(rest); EngineHost.RunFrames(1); break;
+				case "pos": { GameObject go = Find(rest); o.AppendLine(go == null ? "no object " + rest : rest + " at " + go.transform.position); break; }
 				case "log": break;
 				case "quit": break;
 				default: o.AppendLine("unknown command: " + cmd); break;

@@ -326,7 +326,8 @@ public class GameStage99Balls : MonoBehaviour {
 	private void OnGameEnd()
 	{
 		if (GameDirector.Instance.GameMode == "brickart" || GameDirector.Instance.GameMode == "challenge") {
-			bool isEnough = ScoreForImageMode.IsEnableNext(currentImageModeStageIndex, GetSessionScore().GetScore());
+			// Was IsEnableNext, which also needs a next picture: the last picture's result was never kept.
+			bool isEnough = ScoreForImageMode.GetStarFromScore(currentImageModeStageIndex, GetSessionScore().GetScore()) > 0;
 			if (isEnough) {
 				if (GameDirector.Instance.GameMode == "brickart") {
 					GameDirector.Instance.asset.BrickArtMaxStageIndex = currentImageModeStageIndex;

@@ -41,6 +41,13 @@ public class NativePlugins
 
 	private BillingProduct[] products;
 
+	// The store's product list is asked for once at the start: UIMain.ClickNoAds buys products[0] in the same frame as
+	// its own request, so without it a first tap on No Ads found no list (NullReferenceException before the store).
+	NativePlugins()
+	{
+		RequestForBillingProducts(SetProducts);
+	}
+
 	public event EventHandler AuthenticateSucceed;
 
 	public bool IsAvailable()

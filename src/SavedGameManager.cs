@@ -10,6 +10,12 @@ public static class SavedGameManager
 	static readonly object lockWrite = new object();
 	static Task lastWrite = Task.FromResult(true);
 
+	// A write still queued when the process ends was lost (the last turn of a game quit at once).
+	static SavedGameManager()
+	{
+		AppDomain.CurrentDomain.ProcessExit += delegate { WaitForWrites(); };
+	}
+
 	public static void SaveUnFinishedGameAsync(ISavedGame game)
 	{
 		string json = game.CaptureGame().ToJson();

@@ -177,7 +177,8 @@ public class UIGameBallsDialog : MonoBehaviour
 		this.transform.Find ("Panel/Text_grade").GetComponent<Text>().text = grade.ToUpper();
 		this.transform.Find ("Panel/Text_ball").GetComponent<Text>().text = BallsManager.Instance.GetBalls () [selectedId].name;
 		// Size is shown times ten, so 0.35 reads as "3.5CM".
-		this.transform.Find ("Panel/Text_size").GetComponent<Text>().text = (BallsManager.Instance.GetBalls () [selectedId].size * 10).ToString () + "CM";
+		// "G7": Unity's runtime printed a float with 7 digits (1.8); .NET Core's plain ToString() prints 1.8000001.
+		this.transform.Find ("Panel/Text_size").GetComponent<Text>().text = (BallsManager.Instance.GetBalls () [selectedId].size * 10).ToString ("G7") + "CM";
 		this.transform.Find ("Panel/Text_skill").GetComponent<Text>().text = BallsManager.Instance.GetBalls () [selectedId].skill;
 
 		Color32 gradeColor;

@@ -101,10 +101,10 @@ namespace Host
 			Txt(round, "Text");
 			return board = new Dictionary<string, object> {
 				{ "BrickPrefabs", new[] { brick } }, { "BrickPrefabSolo", brick },
-				{ "BrickPrefabLeftTop", Unit("BrickLT", typeof(Brick), "brick", "brick_lt", true, Edge(-0.5f, -0.5f)) },
-				{ "BrickPrefabRightTop", Unit("BrickRT", typeof(Brick), "brick", "brick_rt", true, Edge(0.5f, -0.5f)) },
-				{ "BrickPrefabLeftBottom", Unit("BrickLB", typeof(Brick), "brick", "brick_lb", true, Edge(-0.5f, 0.5f)) },
-				{ "BrickPrefabRightBottom", Unit("BrickRB", typeof(Brick), "brick", "brick_rb", true, Edge(0.5f, 0.5f)) },
+				{ "BrickPrefabLeftTop", Unit("BrickLT", typeof(Brick), "brick", "brick_lt", true, Edge(-0.5f, 0.5f)) },
+				{ "BrickPrefabRightTop", Unit("BrickRT", typeof(Brick), "brick", "brick_rt", true, Edge(0.5f, 0.5f)) },
+				{ "BrickPrefabLeftBottom", Unit("BrickLB", typeof(Brick), "brick", "brick_lb", true, Edge(-0.5f, -0.5f)) },
+				{ "BrickPrefabRightBottom", Unit("BrickRB", typeof(Brick), "brick", "brick_rb", true, Edge(0.5f, -0.5f)) },
 				{ "BrickItemBallPrefab", item("ItemBall", typeof(BrickItemBall), "it_ball") },
 				{ "BrickItemBouncePrefab", item("ItemBounce", typeof(BrickItemBounce), "it_bounce") },
 				{ "BrickItemCoinPrefab", item("ItemCoin", typeof(BrickItemCoin), "it_coin") },
@@ -146,11 +146,12 @@ namespace Host
 			}
 			Canvas("CanvasBrickDuration");
 			Canvas("CanvasItem");
+			// TouchController before the stage: its Start puts the launch point at boundInitShoot, and a resumed game's must win.
+			Make("TouchController", typeof(TouchController));
 			GameObject sm = Make("StageManager", typeof(AudioSource), typeof(BlackBox));
 			sm.GetComponent<AudioSource>().clip = Clip("game_bgm", 60f);
 			T stage = sm.AddComponent<T>();
 			Inspect(stage, Board());
-			Make("TouchController", typeof(TouchController));
 			return stage;
 		}
 

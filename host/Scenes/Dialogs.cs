@@ -72,7 +72,7 @@ namespace Host
 			Dlg<UIGameBallsDialog>("CanvasBallsDialog", (d, c) => {
 				Texts(d, "ButtonConfirm/Text", "ButtonBalls/Text", "Panel/Text_ball", "Panel/Text_grade", "Panel/Text_size", "Panel/Text_skill");
 				Make(d, "Panel/GameObject_balls");
-				Img(d, "Image_new");
+				Txt(Img(d, "Image_new").gameObject, "Text", "NEW");
 				Btns(d, c, "ButtonConfirm", "OnClickButtonConfirm", "ButtonBalls", "OnClickButtonGetBallsRoulette", "ButtonFB", "OnClickButtonFB",
 					"ButtonShop", "OnClickButtonGotoShop", "ButtonNext", "OnClickButtonNext", "ButtonPrev", "OnClickButtonPrev", "ButtonClose", "OnClickButtonClose");
 			});
@@ -100,14 +100,15 @@ namespace Host
 			foreach (string map in new[] { "CanvasBrickArtMap", "CanvasChallengeMap" })
 				Dlg<UIMapBrickArt>(map, (d, c) => {
 					MapParts(d, out c.StageButtonPref, out c.ScrollViewTran, out c.VerticalScroll);
-					c.StarYellow = Blank; c.ArrowRight = Blank; c.ArrowTop = Blank;
+					c.StarYellow = Icon("star"); c.ArrowRight = Blank; c.ArrowTop = Blank;
 					Btn(d, "ButtonClose", c, "OnClickClose");
 				});
 
 			// in game
 			Dlg<UIPopupPause>("CanvasPauseDialog", (d, c) => {
-				c.btn_bgm_on = c.btn_bgm_off = c.btn_effect_on = c.btn_effect_off = Blank;
+				c.btn_bgm_on = Icon("music on"); c.btn_bgm_off = Icon("music off"); c.btn_effect_on = Icon("sound on"); c.btn_effect_off = Icon("sound off");
 				Btns(d, c, "ButtonSound", "OnClickSound", "ButtonSoundBgm", "OnClickSoundBgm", "ButtonResume", "OnClickResume", "ButtonMain", "OnClickMain");
+				foreach (string b in new[] { "ButtonSound", "ButtonSoundBgm" }) { Txt(d, b + "/Icon"); Add<IconLabel>(Make(d, b)); }
 				Off(Btn(d, "ButtonSave", c, "OnClickMain").gameObject);
 			});
 			Dlg<UIGameBagDialog>("CanvasBagDialog", (d, c) => {
@@ -144,7 +145,7 @@ namespace Host
 				c.slider = Add<Slider>(Make(d, "Slider"));
 				c.stageText = Txt(d, "TextStage"); c.scoreBound = Txt(d, "TextScore");
 				c.unitIndicator1 = Stars(d, "UnitStar1", 1); c.unitIndicator2 = Stars(d, "UnitStar2", 2); c.unitIndicator3 = Stars(d, "UnitStar3", 3);
-				c.starYellow = Blank;
+				c.starYellow = Icon("star");
 				c.BtnNext = Btn(d, "ButtonNext", c, "OnClickNext");
 				c.BtnRetry = Btn(d, "ButtonRetry", c, "OnClickRetry");
 				c.BtnClose = Btn(d, "ButtonClose", c, "OnClickClose");
@@ -213,11 +214,27 @@ namespace Host
 			Txt(d, "TopBox/TextGold");
 		}
 
+		// A blank sprite named for the icon it stands for; IconLabel prints that name, as the player sees the icon.
+		static Sprite Icon(string name)
+		{
+			Sprite s = Sprite.Create(Blank.texture, Blank.rect, new Vector2(0.5f, 0.5f));
+			s.name = name;
+			return s;
+		}
+
 		static GameObject Stars(GameObject d, string path, int n)
 		{
 			GameObject u = Make(d, path);
-			for (int i = 1; i <= n; i++) Img(u, "ImageStar" + i);
+			for (int i = 1; i <= n; i++) StarImg(u, "ImageStar" + i);
 			return u;
+		}
+
+		// A star image: once lit (the sprite "star"), IconLabel shows it to `screen`.
+		static void StarImg(GameObject parent, string path)
+		{
+			GameObject s = Img(parent, path).gameObject;
+			Txt(s, "Icon");
+			Add<IconLabel>(s);
 		}
 
 		// A stage map: the scroll view and the stage button template (TextStage, ImageLock, ImageStar1..3).
@@ -227,7 +244,7 @@ namespace Host
 			scroll = Add<Scrollbar>(Make(d, "Scroll View/Scrollbar Vertical"));
 			GameObject b = Prefab("ButtonStage", true, typeof(Image), typeof(Button));
 			Txt(b, "TextStage"); Img(b, "ImageLock");
-			for (int i = 1; i <= 3; i++) Img(b, "ImageStar" + i);
+			for (int i = 1; i <= 3; i++) StarImg(b, "ImageStar" + i);
 			pref = b.GetComponent<Button>();
 		}
 
@@ -239,6 +256,16 @@ namespace Host
 			Texts(p, "TextTitle", "TextPrice", "TextPriceSale", "TextPriceRetail", "ShopSale/TextSale");
 			Img(p, "ImageRetail"); Img(p, "Image");
 			return p;
+		}
+	}
+
+	// Shows a button's icon (its Image's sprite name) in its child Text "Icon", for the screen command.
+	class IconLabel : MonoBehaviour
+	{
+		void LateUpdate()
+		{
+			Sprite s = GetComponent<Image>().sprite;
+			transform.Find("Icon").GetComponent<Text>().text = s == null ? "" : s.name;
 		}
 	}
 }

@@ -20,6 +20,8 @@ namespace Host
 			case "playchallenge": Play99("challenge", 28, 36); break;
 			case "playstage": PlayStage(); break;
 			case "playpvp": PlayPvp(); break;
+			case "test": TestScene(); break;
+			case "mapbuilder": MapBuilder(); break;
 			default: Debug.LogWarning("host: no scene " + scene); break;
 			}
 		}
@@ -86,7 +88,8 @@ namespace Host
 			Texts(ui, "ImageTitle/TextLang", "TextCoin", "TextHeart", "TextHeartTimeRemain", "TextGiftTimeRemain",
 				"ButtonSkipStart/TextCoinNeedSkip", "ButtonSkipStart/TextStageToSkip", "ButtonGift/TextNumBtnGift", "ButtonNoAds/Text",
 				"ButtonStart/Text", "ButtonStartStage/Text", "ButtonStartPvp/Text", "ButtonStart99Balls/Text", "ButtonStartChallenge/Text",
-				"ButtonStartBrickArt/Text", "ButtonBalls/TextNew");
+				"ButtonStartBrickArt/Text");
+			Txt(ui, "ButtonBalls/TextNew", "NEW");  // the badge's authored label
 			Img(ui, "ImageLockSkip"); Img(ui, "ButtonGift/ImageBtnGift"); Img(ui, "ButtonBalls/Image"); Img(ui, "ButtonBalls/ImageNew");
 			m.FBBubble = Txt(ui, "ImageFBbubble/Text");
 			Btns(ui, m, "ButtonStart", "ClickGame", "ButtonSkipStart", "ClickGameSkip", "ButtonStartStage", "ClickGameStage",

@@ -76,6 +76,10 @@ namespace UnityEngine
 		}
 
 		public static void LoadFirstScene(string name) { LoadNow(name, LoadSceneMode.Single); }
+		// Unity's active scene while the BeforeSceneLoad methods run is the first scene.
+		public static void SetFirstScene(string name) { activeScene = name; }
+		// The mouse button the host's SetMouse presses (0 left, 1 right).
+		public static int MouseButton { get { return Input._which; } set { Input._which = value; } }
 
 		public static void SetMouse(Vector3 screenPos, bool buttonDown) { mouse.Enqueue(new KeyValuePair<Vector3, bool>(screenPos, buttonDown)); }
 		public static void PressKey(KeyCode key) { keys.Add(key); }

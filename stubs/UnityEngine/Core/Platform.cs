@@ -77,14 +77,15 @@ namespace UnityEngine
 	{
 		internal static Vector3 _mouse;
 		internal static bool _button, _down, _up;
+		internal static int _which;
 		internal static readonly HashSet<KeyCode> _keys = new HashSet<KeyCode>();
-		internal static void Reset() { _mouse = Vector3.zero; _button = _down = _up = false; _keys.Clear(); }
+		internal static void Reset() { _mouse = Vector3.zero; _button = _down = _up = false; _which = 0; _keys.Clear(); }
 		internal static void SetMouse(Vector3 pos, bool button) { _mouse = pos; _down = button && !_button; _up = !button && _button; _button = button; }
 
 		public static Vector3 mousePosition { get { return _mouse; } }
-		public static bool GetMouseButton(int button) { return button == 0 && _button; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && _down; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && _up; }
+		public static bool GetMouseButton(int button) { return button == _which && _button; }
+		public static bool GetMouseButtonDown(int button) { return button == _which && _down; }
+		public static bool GetMouseButtonUp(int button) { return button == _which && _up; }
 		public static bool GetKeyDown(KeyCode key) { return _keys.Contains(key); }
 	}
 
