@@ -111,7 +111,8 @@ namespace Tests
 		public void GooglePlaySignsInReportsScoresAndLoadsTheWeeklyRank()
 		{
 			var cmds = new[] { "wait 3", "click ui_main/ButtonRank", "click ui_main/ButtonAchievement", "click ui_main/ButtonStart", "wait 3" }
-				.Concat(Enumerable.Range(0, 25).SelectMany(i => new[] { "drag 540 600 100 700", "wait 3" })).Concat(new[] { "wait 12", "screen" });
+				.Concat(Enumerable.Range(0, 7).SelectMany(i => new[] { "drag 540 900 100 950", "frames 3", "click CanvasGame/ButtonSkipNext", "wait 2" }))
+				.Concat(new[] { "click CanvasPopupGameRelay/ButtonClose", "wait 3", "screen" });
 			string o = HostRun.Play(MainProfile(), cmds.ToArray());
 			Assert.Contains("kind=google, email=FakeUserEmail@where.me", o);
 			Assert.Contains("[GooglePlayGames] ShowLeaderboardUI", o);
