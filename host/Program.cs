@@ -1,4 +1,4 @@
-// The start: `dotnet run --project host [-- --data DIR] [--lang Korean] [--scene NAME]` (data: or env HOST_DATA, default the host's output
+// The start: `dotnet run --project host [-- --data DIR] [--lang Korean] [--scene NAME] [--offline]` (data: or env HOST_DATA, default the host's output
 // folder /data; lang: the system language, a UnityEngine.SystemLanguage name; scene: the first scene, as the editor plays the open one,
 // e.g. "test" (the tools and test components) or "mapbuilder").
 // Commands on standard input, one a line; each prints its result and the game's new log lines:
@@ -29,6 +29,7 @@ namespace Host
 				if (args[i] == "--scene") scene = args[i + 1];
 				if (args[i] == "--lang") UnityEngine.EngineHost.SystemLanguage = (UnityEngine.SystemLanguage)Enum.Parse(typeof(UnityEngine.SystemLanguage), args[i + 1]);
 			}
+			if (Array.IndexOf(args, "--offline") >= 0) Environment.SetEnvironmentVariable("HOST_OFFLINE", "1");  // a device with no network
 			TextWriter stdout = Console.Out;
 			UnityEngine.EngineHost.EchoToConsole = false;  // the log reaches the player through Run's output
 			var game = new Game();

@@ -1,5 +1,3 @@
-using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -24,22 +22,6 @@ namespace Tests
 		static string[] Shown(string output, string path)
 		{
 			return Regex.Matches(output, Regex.Escape(path) + ": (.*)").Cast<Match>().Select(m => m.Groups[1].Value.Trim()).ToArray();
-		}
-
-		// The host with no network (HOST_OFFLINE=1), for the paths a missing ad takes.
-		static string PlayOffline(string data, params string[] commands)
-		{
-			var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" --data \"" + data + "\"") {
-				RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false
-			};
-			psi.Environment["HOST_OFFLINE"] = "1";
-			using (var p = Process.Start(psi)) {
-				foreach (string c in commands.Concat(new[] { "quit" })) p.StandardInput.WriteLine(c);
-				p.StandardInput.Close();
-				string output = p.StandardOutput.ReadToEnd();
-				p.WaitForExit();
-				return output;
-			}
 		}
 
 		// Job 2: a new profile has 1000 coins and 5 hearts (the tutorial stage takes one); coins, hearts and the
@@ -130,7 +112,7 @@ namespace Tests
 		[Fact]
 		public void ToastShowsOnTheDesktopAndGoes()
 		{
-			string output = PlayOffline(HostRun.NewData(), Tutorial.Concat(new[] { "click CanvasGame/ButtonPause", "click CanvasPauseDialog/ButtonResume",
+			string output = HostRun.PlayWith(HostRun.NewData(), "--offline", Tutorial.Concat(new[] { "click CanvasGame/ButtonPause", "click CanvasPauseDialog/ButtonResume",
 				"screen", "wait 2", "screen" }).ToArray());
 			int last = output.LastIndexOf("[scene");
 			Assert.Contains("CanvasToast(Clone)/Text: No Ads now. Try again later.", output.Substring(0, last));
