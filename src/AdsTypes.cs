@@ -2,7 +2,6 @@
 public interface IAd
 {
 	void LoadAd();
-	bool IsLoaded();
 	void Show();
 	void Hide();
 	void Destroy();

@@ -7,7 +7,6 @@ public interface ISessionScore
 	void RecordRound();
 	void RestoreRound();
 	void ReportScore(int score);
-	void MultiplySessionScore(float multiple);
 	void EndSession();
 	int GetSessionScore();
 	int GetStartScore();

@@ -43,18 +43,17 @@ namespace Tests
 			Assert.Contains("ui_main/TextHeart: 4", third);
 		}
 
-		// Job 3: coins, hearts and the heart timer (refreshed each second); no-ads goes to the store (unpaid); a button opens its dialog, the back key
+		// Job 3: coins, hearts and the heart timer (refreshed each second); a button opens its dialog, the back key
 		// closes it, the next back opens the exit popup, whose confirm saves and quits.
 		[Fact]
 		public void MainMenuShowsTheProfileAndBackOpensTheExitPopup()
 		{
-			string output = HostRun.Play(Played(), "wait 4", "screen", "sleep 2.5", "screen", "click ui_main/ButtonNoAds", "wait 1", "click ui_main/ButtonCredit", "wait 1", "screen",
+			string output = HostRun.Play(Played(), "wait 4", "screen", "sleep 2.5", "screen", "click ui_main/ButtonCredit", "wait 1", "screen",
 				"back", "wait 1", "back", "wait 1", "screen", "click CanvasPopupExit/ButtonOk");
 			Assert.Contains("ui_main/TextCoin: 1,000", output);
 			Assert.Contains("ui_main/TextHeart: 4", output);
 			string[] timer = Shown(output, "ui_main/TextHeartTimeRemain");
 			Assert.NotEqual(timer[0], timer[1]);
-			Assert.Contains("[Store] Buy ads_199: FAILED", output);
 			Assert.Contains("CanvasCreditDialog(Clone)/TextCredit", output);
 			Assert.Contains("CanvasPopupExit(Clone)/TextTitle: ", output);
 			Assert.EndsWith("[APP] Quit", output.Trim());

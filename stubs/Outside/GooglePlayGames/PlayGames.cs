@@ -17,7 +17,6 @@ namespace UnityEngine.SocialPlatforms
 {
 	public interface IScore
 	{
-		string userID { get; }
 		long value { get; }
 		int rank { get; }
 	}
@@ -25,16 +24,15 @@ namespace UnityEngine.SocialPlatforms
 
 namespace GooglePlayGames.BasicApi
 {
-	public enum Gravity { TOP, BOTTOM }
-	public enum LeaderboardStart { TopScores, PlayerCentered }
-	public enum LeaderboardCollection { Public, Social }
-	public enum LeaderboardTimeSpan { Daily, Weekly, AllTime }
-	public enum UIStatus { Valid, InternalError, NotAuthorized, UserClosedUI }
-	public enum ResponseStatus { Success, InternalError }
+	public enum Gravity { BOTTOM }
+	public enum LeaderboardStart { PlayerCentered }
+	public enum LeaderboardCollection { Public }
+	public enum LeaderboardTimeSpan { Daily, Weekly }
+	public enum UIStatus { Valid }
+	public enum ResponseStatus { Success }
 
 	public class LeaderboardScoreData
 	{
-		public bool Valid { get { return Status == ResponseStatus.Success; } }
 		public ResponseStatus Status { get; internal set; }
 		public IScore PlayerScore { get; internal set; }
 		public IScore[] Scores { get; internal set; }
@@ -75,13 +73,8 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 
 	public interface RealTimeMultiplayerListener
 	{
-		void OnRoomSetupProgress(float percent);
 		void OnRoomConnected(bool success);
 		void OnLeftRoom();
-		void OnParticipantLeft(Participant participant);
-		void OnPeersConnected(string[] participantIds);
-		void OnPeersDisconnected(string[] participantIds);
-		void OnRealTimeMessageReceived(bool isReliable, string senderId, byte[] data);
 	}
 
 	public interface IRealTimeMultiplayerClient

@@ -1,14 +1,13 @@
 // Stand-in for VoxelBusters Cross-Platform Native Plugins (billing data types, address book contact, demo bases)
-// plus StoreStandIn, the store the author's NativePlugins calls: it sells nothing unless a test pays for the next purchase.
+// plus StoreStandIn, the store the author's NativePlugins calls: it sells nothing (every purchase goes unpaid).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
 namespace VoxelBusters.NativePlugins
 {
-	public enum eBillingTransactionState { PURCHASED, FAILED, RESTORED, REFUNDED }
-	public enum eBillingTransactionVerificationState { NOT_CHECKED, SUCCESS, FAILED }
+	public enum eBillingTransactionState { PURCHASED, FAILED }
+	public enum eBillingTransactionVerificationState { NOT_CHECKED, SUCCESS }
 
 	public class BillingProduct
 	{
@@ -37,15 +36,9 @@ namespace VoxelBusters.NativePlugins
 
 	public class AddressBookContact { }
 
-	// The store behind the author's NativePlugins. Unpaid unless a test called PayNextPurchase() first.
+	// The store behind the author's NativePlugins: no payment is ever made.
 	public static class StoreStandIn
 	{
-		static bool payNext;
-		static int orders;
-		static readonly HashSet<string> owned = new HashSet<string>();
-
-		public static void PayNextPurchase() { payNext = true; }
-
 		public static BillingProduct[] RequestProducts(params BillingProduct[] products)
 		{
 			Debug.Log("[Store] RequestProducts " + string.Join(", ", products.Select(p => p.ProductIdentifier + " " + p.LocalizedPrice)));
@@ -55,23 +48,15 @@ namespace VoxelBusters.NativePlugins
 		public static BillingTransaction Buy(BillingProduct product)
 		{
 			var t = new BillingTransaction { ProductIdentifier = product.ProductIdentifier, TransactionDateLocal = DateTime.Now };
-			if (payNext) {
-				payNext = false;
-				t.TransactionState = eBillingTransactionState.PURCHASED;
-				t.VerificationState = eBillingTransactionVerificationState.SUCCESS;
-				t.TransactionIdentifier = "GPA.0000-0000-0000-" + (++orders).ToString("00000");
-				if (!product.IsConsumable) owned.Add(product.ProductIdentifier);
-			} else {
-				t.TransactionState = eBillingTransactionState.FAILED;
-				t.VerificationState = eBillingTransactionVerificationState.NOT_CHECKED;
-				t.Error = "Payment not made";
-			}
+			t.TransactionState = eBillingTransactionState.FAILED;
+			t.VerificationState = eBillingTransactionVerificationState.NOT_CHECKED;
+			t.Error = "Payment not made";
 			Debug.Log("[Store] Buy " + product.ProductIdentifier + ": " + t.TransactionState + " " + t.TransactionIdentifier);
 			return t;
 		}
 
-		// Only a paid non-consumable counts as owned.
-		public static bool IsPurchased(BillingProduct product) { return product != null && owned.Contains(product.ProductIdentifier); }
+		// Only a paid non-consumable would count as owned.
+		public static bool IsPurchased(BillingProduct product) { return false; }
 	}
 }
 

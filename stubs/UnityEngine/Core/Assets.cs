@@ -15,7 +15,6 @@ namespace UnityEngine
 		string _text;
 		internal TextAsset(byte[] bytes) { _bytes = bytes; }
 		public string text { get { return _text ?? (_text = new StreamReader(new MemoryStream(_bytes), Encoding.UTF8, true).ReadToEnd()); } }
-		public byte[] bytes { get { return _bytes; } }
 		public override string ToString() { return text; }
 	}
 

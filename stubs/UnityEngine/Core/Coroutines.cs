@@ -73,7 +73,6 @@ namespace UnityEngine
 		public string error { get { return "Cannot resolve destination host"; } }
 		public string text { get { return ""; } }
 		public byte[] bytes { get { return new byte[0]; } }
-		public bool isDone { get { return true; } }
 		public override bool keepWaiting { get { return false; } }
 		public void Dispose() { }
 	}

@@ -232,11 +232,6 @@ namespace UnityEngine
 			c._on = false;
 			Call(c, Msgs(c.GetType()).OnDisable);
 		}
-		internal static void EnabledChanged(Behaviour b)
-		{
-			if (!b._awoken || b._go == null || !b._go.activeInHierarchy) return;
-			if (b._enabled) Enable(b); else Disable(b);
-		}
 		// go's activeInHierarchy became `on`: Awake/OnEnable or OnDisable down the tree (coroutines stop when deactivated).
 		internal static void ActiveChanged(GameObject g, bool on)
 		{

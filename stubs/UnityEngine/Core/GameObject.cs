@@ -25,7 +25,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return _transform; } }
-		public GameObject gameObject { get { return this; } }
 		public string tag { get { return _tag; } set { _tag = value; } }
 		public bool activeSelf { get { return _active; } }
 		public bool activeInHierarchy {

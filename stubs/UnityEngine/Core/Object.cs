@@ -76,20 +76,13 @@ namespace UnityEngine
 		public string tag { get { return _go.tag; } set { _go.tag = value; } }
 
 		public T GetComponent<T>() { return _go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return _go.GetComponent(type); }
-		public T[] GetComponents<T>() { return _go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return _go.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>() { return _go.GetComponentsInChildren<T>(); }
 		public T GetComponentInParent<T>() { return _go.GetComponentInParent<T>(); }
 	}
 
 	public class Behaviour : Component
 	{
 		internal bool _enabled = true;
-		public bool enabled {
-			get { return _enabled; }
-			set { if (_enabled == value) return; _enabled = value; EngineHost.EnabledChanged(this); }
-		}
 		public bool isActiveAndEnabled { get { return _enabled && _go != null && _go.activeInHierarchy; } }
 	}
 

@@ -90,9 +90,7 @@ namespace UnityEngine
 	public class EdgeCollider2D : Collider2D
 	{
 		[SerializeField] Vector2[] m_Points = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
-		[SerializeField] float m_EdgeRadius;
 		public Vector2[] points { get { return (Vector2[])m_Points.Clone(); } set { m_Points = (Vector2[])value.Clone(); } }
-		public float edgeRadius { get { return m_EdgeRadius; } set { m_EdgeRadius = value; } }
 
 		Vector2[] World()
 		{
@@ -104,11 +102,11 @@ namespace UnityEngine
 		{
 			Vector2[] w = World(); float best = float.PositiveInfinity;
 			for (int i = 0; i + 1 < w.Length; i++) best = Math.Min(best, (p - Geometry2D.Closest(p, w[i], w[i + 1])).magnitude);
-			return best - m_EdgeRadius * MaxScale;
+			return best;
 		}
 		internal override bool Sweep(Vector2 o, Vector2 d, float r, out float t, out Vector2 n)
 		{
-			Vector2[] w = World(); float R = r + m_EdgeRadius * MaxScale;
+			Vector2[] w = World(); float R = r;
 			t = float.PositiveInfinity; n = Vector2.zero;
 			for (int i = 0; i + 1 < w.Length; i++) {
 				float ti; Vector2 ni;
@@ -120,10 +118,9 @@ namespace UnityEngine
 		public override Bounds bounds
 		{
 			get {
-				Vector2[] w = World(); float e = m_EdgeRadius * MaxScale;
+				Vector2[] w = World();
 				Bounds b = new Bounds(w.Length > 0 ? w[0] : Pos, Vector3.zero);
 				foreach (Vector2 p in w) b.Encapsulate(p);
-				b.Expand(e * 2f);
 				return b;
 			}
 		}

@@ -22,7 +22,6 @@ namespace UnityEngine
 		public Vector2 normal { get; set; }
 		public float distance { get; set; }
 		public Collider2D collider { get; internal set; }
-		public static implicit operator bool(RaycastHit2D h) { return h.collider != null; }
 	}
 
 	public class Collision2D

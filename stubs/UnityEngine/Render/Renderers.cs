@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-	public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
+	public enum SpriteDrawMode { Simple = 0, Sliced = 1 }
 
 	public class Shader : Object
 	{
@@ -20,12 +20,10 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		[SerializeField] bool m_Enabled = true;
 		[SerializeField] int m_SortingOrder;
 		[SerializeField] string m_SortingLayerName = "Default";
 		[SerializeField] Material m_Material;
 		bool instanced;
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
 		public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
 		// The first read gives this renderer its own copy, as Unity does.

@@ -5,8 +5,8 @@ using StbImageSharp;
 
 namespace UnityEngine
 {
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum FilterMode { Point = 0, Bilinear = 1 }
+	public enum TextureFormat { RGBA32 = 4 }
 
 	public class Texture : Object
 	{

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine (Unity engine, UI module): Canvas, CanvasRenderer, RectTransform, TextAnchor — state only, no layout or drawing.
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { UpperLeft, MiddleCenter }
 
 	[RequireComponent(typeof(RectTransform))]
 	public sealed class Canvas : Behaviour

@@ -7,7 +7,7 @@ namespace UnityEngine.UI
 {
 	public class Selectable : UIBehaviour
 	{
-		public enum Transition { None, ColorTint, SpriteSwap, Animation }
+		public enum Transition { ColorTint, SpriteSwap }
 
 		public bool interactable = true;
 		public Transition transition = Transition.ColorTint;

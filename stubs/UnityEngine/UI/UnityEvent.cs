@@ -26,8 +26,6 @@ namespace UnityEngine.Events
 		}
 
 		protected void AddCall(Delegate d) { (m_RuntimeCalls ?? (m_RuntimeCalls = new List<Delegate>())).Add(d); }
-		protected void RemoveCall(Delegate d) { if (m_RuntimeCalls != null) m_RuntimeCalls.Remove(d); }
-		public void RemoveAllListeners() { if (m_RuntimeCalls != null) m_RuntimeCalls.Clear(); }
 
 		protected void InvokeAll(object[] args)
 		{
@@ -60,7 +58,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { AddCall(call); }
-		public void RemoveListener(UnityAction call) { RemoveCall(call); }
 		public void Invoke() { InvokeAll(new object[0]); }
 	}
 
@@ -68,7 +65,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 		public void Invoke(T0 arg0) { InvokeAll(new object[] { arg0 }); }
 	}
 }
