@@ -3,6 +3,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 namespace Tests
 {
@@ -13,6 +14,15 @@ namespace Tests
 			string dir = Path.Combine(Path.GetTempPath(), "bbb-test-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
 			return dir;
+		}
+
+		// A profile whose first start played the tutorial stage's first shot (it ends the tutorial), so it starts in main;
+		// `first`: commands typed before that shot.
+		public static string PastTutorial(params string[] first)
+		{
+			string data = NewData();
+			Play(data, new[] { "wait 3" }.Concat(first).Concat(new[] { "click CanvasPopupGameBeginStage/ButtonStart", "wait 1", "drag 540 600 400 1200", "wait 10" }).ToArray());
+			return data;
 		}
 
 		// Starts the host on the profile folder `data`, types the commands, and returns all it printed.

@@ -11,14 +11,6 @@ namespace Tests
 		const string Shoot = "drag 540 1500 400 800";
 		static readonly string[] Tutorial = { "wait 3", "click CanvasPopupGameBeginStage/ButtonStart", Shoot, "wait 6", "screen" };
 
-		// A profile whose first start played the tutorial stage (one shot ends it), so it starts in main.
-		static string Played()
-		{
-			string data = HostRun.NewData();
-			HostRun.Play(data, Tutorial);
-			return data;
-		}
-
 		static string[] Shown(string output, string path)
 		{
 			return Regex.Matches(output, Regex.Escape(path) + ": (.*)").Cast<Match>().Select(m => m.Groups[1].Value.Trim()).ToArray();
@@ -48,7 +40,7 @@ namespace Tests
 		[Fact]
 		public void MainMenuShowsTheProfileAndBackOpensTheExitPopup()
 		{
-			string output = HostRun.Play(Played(), "wait 4", "screen", "sleep 2.5", "screen", "click ui_main/ButtonCredit", "wait 1", "screen",
+			string output = HostRun.Play(HostRun.PastTutorial(), "wait 4", "screen", "sleep 2.5", "screen", "click ui_main/ButtonCredit", "wait 1", "screen",
 				"back", "wait 1", "back", "wait 1", "screen", "click CanvasPopupExit/ButtonOk");
 			Assert.Contains("ui_main/TextCoin: 1,000", output);
 			Assert.Contains("ui_main/TextHeart: 4", output);
@@ -63,7 +55,7 @@ namespace Tests
 		[Fact]
 		public void SkipUnlocksAtStage20AndCostsATenthOfTheBest()
 		{
-			string output = HostRun.Play(Played(), "wait 4", "screen", "click ui_main/ButtonSkipStart", "click ui_main/ButtonStart", "wait 4",
+			string output = HostRun.Play(HostRun.PastTutorial(), "wait 4", "screen", "click ui_main/ButtonSkipStart", "click ui_main/ButtonStart", "wait 4",
 				"show CanvasSettingChange", "set CanvasSettingChange/Panel/InputField_stage 19", Shoot, "wait 8",
 				"click CanvasGame/ButtonPause", "click CanvasPauseDialog/ButtonSave", "wait 12", "screen", "click ui_main/ButtonSkipStart", "wait 4", "screen");
 			Assert.Contains("ui_main/ButtonSkipStart/TextCoinNeedSkip: Stage 20", output);
@@ -79,7 +71,7 @@ namespace Tests
 		[Fact]
 		public void TextsFollowTheSystemLanguageAndFallBackToUs()
 		{
-			string data = Played();
+			string data = HostRun.PastTutorial();
 			string korean = HostRun.PlayWith(data, "--lang Korean", "wait 4", "screen", "show CanvasSettingChange", "click CanvasSettingChange/ButtonLangJp", "wait 5", "screen");
 			Assert.Contains("ui_main/ImageTitle/TextLang: 벽돌깨기", korean);
 			Assert.Contains("ui_main/ImageTitle/TextLang: ブロック崩し", korean);

@@ -7,12 +7,10 @@ namespace Tests
 {
 	public class PvpTests
 	{
-		// A profile past the tutorial's first shot, so the next start opens main.
+		// A profile past the tutorial, with the shipped pvp values (mode 0, 10 s waiting).
 		static string MainProfile()
 		{
-			string data = HostRun.NewData();
-			HostRun.Play(data, "wait 3", "click CanvasPopupGameBeginStage/ButtonStart", "wait 2", "drag 540 1500 540 1000", "wait 8");
-			return Config(data, 0, 10);
+			return Config(HostRun.PastTutorial(), 0, 10);
 		}
 
 		// The local config (the code's first source): the shipped pvp values with the given mode and waiting time, and only

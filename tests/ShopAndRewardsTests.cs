@@ -8,16 +8,6 @@ namespace Tests
 	{
 		const string Content = "CanvasShopDialog/Scroll View/Viewport/Content/";
 
-		// A profile past the tutorial (one shot, then the game starts again at main); allBalls: the tutorial
-		// stage's admin panel grants every ball first.
-		static string MainProfile(bool allBalls = false)
-		{
-			string data = HostRun.NewData();
-			HostRun.Play(data, "wait 3", allBalls ? "show CanvasSettingChange" : "log", allBalls ? "click CanvasSettingChange/Button_ADMINGETBALLALL" : "log",
-				"click CanvasPopupGameBeginStage/ButtonStart", "wait 1", "drag 540 600 400 1200", "wait 10");
-			return data;
-		}
-
 		static string[] Repeat(string command, int n) { return Enumerable.Repeat(command, n).ToArray(); }
 
 		// The text printed after the last `marker`.
@@ -28,7 +18,7 @@ namespace Tests
 		[Fact]
 		public void ShopListsProductsBuyingStaysUnpaidAndTheAdSpinsTheRoulette()
 		{
-			string o = HostRun.Play(MainProfile(), "wait 3", "click ui_main/ButtonShop", "wait 1", "screen",
+			string o = HostRun.Play(HostRun.PastTutorial(), "wait 3", "click ui_main/ButtonShop", "wait 1", "screen",
 				"click " + Content + "ButtonItem2", "wait 1", "screen", "click CanvasShopDialog/ButtonAds", "wait 8", "screen");
 			Assert.Contains("ButtonItem2/TextTitle: 300 Coins", o);
 			Assert.Contains("ButtonItem12/TextPrice: $4.99", o);
@@ -44,7 +34,7 @@ namespace Tests
 		[Fact]
 		public void NoAdsButtonAsksTheStoreWhichAnswersUnpaid()
 		{
-			string o = HostRun.Play(MainProfile(), "wait 3", "click ui_main/ButtonNoAds", "wait 2", "buttons");
+			string o = HostRun.Play(HostRun.PastTutorial(), "wait 3", "click ui_main/ButtonNoAds", "wait 2", "buttons");
 			Assert.Contains("[Store] Buy ads_199: FAILED", o);
 			Assert.DoesNotContain("error: NullReferenceException", o);
 			Assert.Contains("ui_main/ButtonNoAds", After(o, "[Store] Buy ads_199"));
@@ -55,7 +45,7 @@ namespace Tests
 		[Fact]
 		public void GiftAndBallGachaSpinTheirWheelsAndGrant()
 		{
-			string o = HostRun.Play(MainProfile(), "wait 3", "click ui_main/ButtonGift", "wait 8", "screen",
+			string o = HostRun.Play(HostRun.PastTutorial(), "wait 3", "click ui_main/ButtonGift", "wait 8", "screen",
 				"click ui_main/ButtonBalls", "wait 1", "click CanvasBallsDialog/ButtonBalls", "wait 1",
 				"click CanvasRouletteBallDialog/CanvasLastOrder/ButtonStart", "wait 5", "screen");
 			Assert.Contains("Show()REWARD_MAIN_COIN_GIFT", o);
@@ -76,7 +66,7 @@ namespace Tests
 				.Concat(Repeat("click CanvasBallsDialog/ButtonPrev", 11)).Concat(new[] { "screen" })
 				.Concat(Repeat("click CanvasBallsDialog/ButtonPrev", 20))
 				.Concat(new[] { "screen", "click CanvasBallsDialog/ButtonConfirm", "wait 1", "click ui_main/ButtonStart", "wait 3", "screen" });
-			string o = HostRun.Play(MainProfile(true), cmds.ToArray());
+			string o = HostRun.Play(HostRun.PastTutorial("show CanvasSettingChange", "click CanvasSettingChange/Button_ADMINGETBALLALL"), cmds.ToArray());
 			string[] screens = o.Split("[scene main]");  // main, the newest ball, 11 on, back, 20 back
 			Assert.Contains("ui_main/ButtonBalls/TextNew: NEW", screens[1]);
 			Assert.Contains("Text_ball: MARS", screens[2]);
@@ -93,7 +83,7 @@ namespace Tests
 		[Fact]
 		public void AdPositionsShowTheirAdsAndRunTheirCallbacks()
 		{
-			string main = HostRun.Play(MainProfile(), "wait 3", "click ui_main/ButtonAd", "wait 8", "screen");
+			string main = HostRun.Play(HostRun.PastTutorial(), "wait 3", "click ui_main/ButtonAd", "wait 8", "screen");
 			Assert.Contains("[UnityAds] rewardedVideo Finished", main);
 			Assert.Contains("ad_info=main_bottom", main);
 			string stage = HostRun.Play(HostRun.NewData(), "wait 3", "click CanvasPopupGameBeginStage/ButtonStart", "wait 1",
@@ -113,7 +103,7 @@ namespace Tests
 			var cmds = new[] { "wait 3", "click ui_main/ButtonRank", "click ui_main/ButtonAchievement", "click ui_main/ButtonStart", "wait 3" }
 				.Concat(Enumerable.Range(0, 7).SelectMany(i => new[] { "drag 540 900 100 950", "frames 3", "click CanvasGame/ButtonSkipNext", "wait 2" }))
 				.Concat(new[] { "click CanvasPopupGameRelay/ButtonClose", "wait 3", "screen" });
-			string o = HostRun.Play(MainProfile(), cmds.ToArray());
+			string o = HostRun.Play(HostRun.PastTutorial(), cmds.ToArray());
 			Assert.Contains("kind=google, email=FakeUserEmail@where.me", o);
 			Assert.Contains("[GooglePlayGames] ShowLeaderboardUI", o);
 			Assert.Contains("[GooglePlayGames] ShowAchievementsUI", o);
@@ -126,7 +116,7 @@ namespace Tests
 		[Fact]
 		public void FacebookLikeRewardsOnce()
 		{
-			string o = HostRun.Play(MainProfile(), "wait 3", "click ui_main/ButtonSnsStar", "background", "foreground", "wait 1", "screen",
+			string o = HostRun.Play(HostRun.PastTutorial(), "wait 3", "click ui_main/ButtonSnsStar", "background", "foreground", "wait 1", "screen",
 				"click ui_main/ButtonSnsStar", "background", "foreground", "wait 5", "screen");
 			Assert.Contains("[APP] OpenURL https://www.facebook.com/", o);
 			Assert.Contains("reward_type=facebook, ball_get=[{\"ball_id\":\"18\"", o);

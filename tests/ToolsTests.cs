@@ -14,14 +14,6 @@ namespace Tests
 			return "ver: 1\nsize: {x: 7, y: " + rows + "}\nlayers:\n- name: kind\n  map:\n" + kind + "- name: property\n  map:\n" + prop;
 		}
 
-		// A new profile finishes the tutorial's first shot, so the next start goes to main.
-		static string PastTutorial()
-		{
-			string data = HostRun.NewData();
-			HostRun.Play(data, "wait 3", "click CanvasPopupGameBeginStage/ButtonStart", "wait 1", "drag 540 600 400 1200", "wait 10");
-			return data;
-		}
-
 		// Job 23: no local config: the remote address fails and the built-in config is used (it has no map 21);
 		// a local config.yaml is read first: its maps validate (21 good, 22 too wide) and the stage comes from it.
 		[Fact]
@@ -71,7 +63,7 @@ namespace Tests
 		[Fact]
 		public void TuningPanelRestartsTheBoard()
 		{
-			string o = HostRun.Play(PastTutorial(), "wait 3", "click ui_main/ButtonStart99Balls", "wait 2", "show CanvasSettingChange",
+			string o = HostRun.Play(HostRun.PastTutorial(), "wait 3", "click ui_main/ButtonStart99Balls", "wait 2", "show CanvasSettingChange",
 				"set InputField_LTY 3", "set InputField_genBrick_dur_inline 20", "set InputField_minV 20", "set InputField_itemBounce 0.5",
 				"set InputField_balls 50", "wait 4", "screen");
 			string after = o.Substring(o.LastIndexOf("[scene play99balls]"));
@@ -88,7 +80,7 @@ namespace Tests
 		[Fact]
 		public void AdminGrantsAndLanguageButtons()
 		{
-			string data = PastTutorial();
+			string data = HostRun.PastTutorial();
 			HostRun.Play(data, "wait 3", "click ui_main/ButtonStart99Balls", "wait 2", "show CanvasSettingChange",
 				"click CanvasSettingChange/Button_ADMINGETSTAR", "click CanvasSettingChange/Button_ADMINCOIN", "click CanvasSettingChange/Button_ADMINGETHEART");
 			string o = HostRun.Play(data, "wait 3", "screen", "click ui_main/ButtonStartStage", "wait 2", "screen", "buttons",
