@@ -48,16 +48,19 @@ namespace Tests
 		}
 
 		// Job 13: five stages started spend the five hearts; with none the map opens the heart box instead of the stage,
-		// its unpaid purchase grants nothing, and the refill countdown runs on the clock.
+		// its unpaid purchase grants nothing, it offers no Ok that starts the stage, and the refill countdown runs on the clock.
 		[Fact]
 		public void NoHeartsOpenTheHeartBoxAndBuyingStaysUnpaid()
 		{
 			string data = HostRun.NewData();
 			var round = Cmds("click ui_main/ButtonStartStage", "click " + MapStage + "0", "wait 2", ToMain);
 			string run = HostRun.Play(data, Cmds("wait 5", ToMain, round, round, round, round, "screen", "click ui_main/ButtonStartStage",
-				"click " + MapStage + "0", "wait 2", "click CanvasPopupHeartbox/ButtonBuy", "sleep 2", "screen"));
+				"click " + MapStage + "0", "wait 2", "click CanvasPopupHeartbox/ButtonBuy", "sleep 2", "screen",
+				"click CanvasPopupHeartbox/ButtonOk", "wait 3", "screen"));
 			Assert.Contains("CanvasPopupHeartbox(Clone)/ImageHeart/TextAmount: 0", run);
 			Assert.Contains("[Store] Buy heart_099: FAILED", run);
+			Assert.Contains("inactive: CanvasPopupHeartbox/ButtonOk", run);
+			Assert.Equal(5, Regex.Matches(run, "trackEvent stage_beg").Count);
 			string last = run.Substring(run.LastIndexOf("[scene "));
 			Assert.StartsWith("[scene main]", last);
 			Assert.Contains("ui_main/TextHeart: 0", last);

@@ -52,7 +52,9 @@ namespace Host
 			Dlg<UIPopupHeartbox>("CanvasPopupHeartbox", (d, c) => {
 				Texts(d, "TextTitle", "TextMsg", "ImageHeart/TextAmount", "TextTimeRemain", "ButtonBuy/TextPrice", "ButtonBuy/TextDesc");
 				Img(d, "ImageBtnBg");
-				Btns(d, c, "ButtonBuy", "OnClickBuy", "ButtonOk", "OnClickOk", "ButtonClose", "OnClickClose");
+				Btns(d, c, "ButtonBuy", "OnClickBuy", "ButtonClose", "OnClickClose");
+				// Ok starts off: the game turns it on only once hearts are bought or refilled to full (changeUiToComplete).
+				Off(Btn(d, "ButtonOk", c, "OnClickOk").gameObject);
 			});
 			Dlg<UIPopupHeartMsgbox>("CanvasPopupHeartMsgbox", (d, c) => {
 				c.TextResult = Txt(d, "TextResult"); Texts(d, "TextTitle", "TextMsg");
