@@ -55,7 +55,7 @@ namespace Tests
 			string data = HostRun.NewData();
 			var round = Cmds("click ui_main/ButtonStartStage", "click " + MapStage + "0", "wait 2", ToMain);
 			string run = HostRun.Play(data, Cmds("wait 5", ToMain, round, round, round, round, "screen", "click ui_main/ButtonStartStage",
-				"click " + MapStage + "0", "wait 2", "click CanvasPopupHeartbox/ButtonBuy", "sleep 2", "screen",
+				"click " + MapStage + "0", "wait 2", "click CanvasPopupHeartbox/ButtonBuy", "sleep 2",
 				"click CanvasPopupHeartbox/ButtonOk", "wait 3", "screen"));
 			Assert.Contains("CanvasPopupHeartbox(Clone)/ImageHeart/TextAmount: 0", run);
 			Assert.Contains("[Store] Buy heart_099: FAILED", run);
