@@ -43,13 +43,13 @@ public class AdEvent
         }
     }
     /// <summary>
-    /// Has no yield, so Show runs as soon as this is called and the queue receives null.
+    /// Runs Show when the queue first advances the returned enumerator.
     /// </summary>
     protected virtual System.Collections.IEnumerator LoadAfterShow()
     {
         IAd p = (IAd)this;
         p.Show();
-        return null;
+        yield return null;
     }
 
     protected virtual void HandleOnAdFailedToLoad(object sender, GoogleMobileAds.Api.AdFailedToLoadEventArgs args)
