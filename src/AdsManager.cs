@@ -752,6 +752,7 @@ public class AdsManager : MonoBehaviour
         // The timed event begun here is ended with NOADS by the loading timeout or with COMPLETE
         // when the app returns to the foreground.
         Sway.trackTimedEventBegin("req_interstitial", param);
+        EventHandler onForegrounded = null;
 
         // handling ads callback error
         bool bRunAction = false;
@@ -762,6 +763,7 @@ public class AdsManager : MonoBehaviour
              GameDirector.Instance.HideLoadingView();
              GameDirector.Instance.Resume();
              Instance.Hide(pos);
+             GameDirector.Instance.AppForegrounded -= onForegrounded;
              if (action != null && !bRunAction)
              {
                  action();
@@ -788,8 +790,9 @@ public class AdsManager : MonoBehaviour
         }
         
         // Present the interstitial
-        GameDirector.Instance.AppForegrounded += (object sender, EventArgs e) =>
+        onForegrounded = (object sender, EventArgs e) =>
         {
+            GameDirector.Instance.AppForegrounded -= onForegrounded;
             GameDirector.Instance.HideLoadingView();
             GameDirector.Instance.Resume();
             
@@ -803,6 +806,7 @@ public class AdsManager : MonoBehaviour
             p.Add("result", AdsResult.COMPLETE.ToString());
             Sway.trackTimedEventEnd("req_interstitial", p);
         };
+        GameDirector.Instance.AppForegrounded += onForegrounded;
 
         ShowInterstitial(pos);
     }

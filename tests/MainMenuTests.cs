@@ -81,18 +81,21 @@ namespace Tests
 		}
 
 		// Job 22: back opens the pause menu; its toggles are saved; resume waits for the interstitial, whose loading
-		// overlay times out (no ad on the desktop); main leaves the stage; the next start's pause menu shows the toggles.
+		// overlay times out (no ad on the desktop), and leaving the app later does not end it again or close the next pause
+		// menu; main leaves the stage; the next start's pause menu shows the toggles.
 		[Fact]
 		public void PauseMenuResumesAfterTheInterstitialAndKeepsTheToggles()
 		{
 			string data = HostRun.NewData();
 			string first = HostRun.Play(data, Tutorial.Concat(new[] { "back", "click CanvasPauseDialog/ButtonSoundBgm", "click CanvasPauseDialog/ButtonSound",
-				"screen", "click CanvasPauseDialog/ButtonResume", "wait 6", "click CanvasGame/ButtonPause", "click CanvasPauseDialog/ButtonMain", "wait 10", "screen" }).ToArray());
+				"screen", "click CanvasPauseDialog/ButtonResume", "wait 6", "click CanvasGame/ButtonPause", "background", "foreground",
+				"click CanvasPauseDialog/ButtonMain", "wait 10", "screen" }).ToArray());
 			Assert.Contains("CanvasPauseDialog(Clone)/ButtonSoundBgm/Icon: music off", first);
 			Assert.Contains("CanvasPauseDialog(Clone)/ButtonSound/Icon: sound off", first);
 			Assert.Contains("trackTimedEventBegin req_interstitial {ad_info=stage_pause}", first);
 			Assert.Contains("timeoutFire", first);
 			Assert.Contains("result=NOADS}", first);
+			Assert.DoesNotContain("result=COMPLETE", first);
 			Assert.Contains("result=abandon", first);
 			Assert.Contains("[scene main]", first.Substring(first.LastIndexOf("click CanvasPauseDialog/ButtonMain")));
 			string second = HostRun.Play(data, "wait 4", "click ui_main/ButtonStart", "wait 4", "click CanvasGame/ButtonPause", "screen");
