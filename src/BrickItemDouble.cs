@@ -89,6 +89,10 @@ public class BrickItemDouble : GeneralBrick {
                 {
                     bDouble = GameDirector.Instance.stage.IsInstalledBallSkill(7);
                 }
+                else if (GameDirector.Instance.GameMode == "pvp")
+                {
+                    bDouble = GameDirector.Instance.stagepvp.IsInstalledBallSkill(7);
+                }
                 else if (GameDirector.Instance.GameMode == "stage")
                 {
                     bDouble = GameDirector.Instance.stagestage.IsInstalledBallSkill(7);
@@ -101,9 +105,23 @@ public class BrickItemDouble : GeneralBrick {
                 {
                     sign = -1 * sign;
                     dir = (Vector2)(Quaternion.Euler(0f, 0f, sign * 30) * (Vector3)(ball.direction));
-                    // This second copy is always made on the classic stage, whatever mode is
-                    // running.
-                    ballNew = GameDirector.Instance.stage.CreateBall(ball.transform.position, dir);
+                    // This second copy is made on the stage of the running mode.
+                    if (GameDirector.Instance.GameMode == "classic")
+                    {
+                        ballNew = GameDirector.Instance.stage.CreateBall(ball.transform.position, dir);
+                    }
+                    else if (GameDirector.Instance.GameMode == "pvp")
+                    {
+                        ballNew = GameDirector.Instance.stagepvp.CreateBall(ball.transform.position, dir);
+                    }
+                    else if (GameDirector.Instance.GameMode == "stage")
+                    {
+                        ballNew = GameDirector.Instance.stagestage.CreateBall(ball.transform.position, dir);
+                    }
+                    else
+                    {
+                        ballNew = GameDirector.Instance.stage99balls.CreateBall(ball.transform.position, dir);
+                    }
 
                     if (ballNew != null)
                     {
