@@ -33,7 +33,7 @@ public class BrickRenderGroup : MonoBehaviour
     //現在のビジュアル表示位置を更新する
     public void AlignNotationPos() {
         if (notationToFollow != null) {
-            notationToFollow.transform.position = this.gameObject.transform.position + this.gameObject.transform.GetComponent<GeneralBrick>().notationDelta;
+            notationToFollow.transform.position = this.gameObject.transform.position + this.gameObject.transform.GetComponentInParent<GeneralBrick>().notationDelta;
         }
     }
 
