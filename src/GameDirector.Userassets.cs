@@ -160,10 +160,10 @@ public class UserAssets : MonoBehaviour
 
 		data = Load();
 
-		// Listeners are notified before isLoaded is set. RunAfterLoad calls made during this
-		// notification are queued rather than run at once.
-		OnLoadingFinished(EventArgs.Empty);
+		// isLoaded is set before listeners are notified. RunAfterLoad calls made during this
+		// notification run at once.
 		isLoaded = true;
+		OnLoadingFinished(EventArgs.Empty);
 	}
 
 	public event EventHandler LoadingFinished;
@@ -581,6 +581,7 @@ public class UserAssets : MonoBehaviour
 			// A character added without selection must still notify character listeners so their
 			// buttons refresh. Adding an owned id does nothing and does not save.
 			OnSelectedCharChanged(EventArgs.Empty); // "light" 추가 발생 시 Character의 버튼에서 "received" 표시가 안되기 때문에, UI 갱신을 시켜주어야함.
+			OnAssetChanged(EventArgs.Empty);
 		}
 	}
 
@@ -1544,9 +1545,8 @@ public class UserAssets : MonoBehaviour
 	public event EventHandler AssetChanged;
 
 	/// <summary>
-	/// Every property setter routes through here, so each change starts a fresh background save
-	/// before listeners run. A burst of changes (for example AddBallId followed by a coin credit)
-	/// starts one save thread per change.
+	/// Every property setter routes through here, so each change saves before listeners run. A
+	/// burst of changes (for example AddBallId followed by a coin credit) saves once per change.
 	/// </summary>
 	public virtual void OnAssetChanged(EventArgs e)
 	{
@@ -1679,13 +1679,12 @@ public class UserAssets : MonoBehaviour
 
 	public void SaveAsync()
 	{
-		Thread th = new Thread(SaveThread);
-		th.Start();
+		SaveThread();
 	}
 
 	/// <summary>
-	/// Runs on a worker thread with no lock, reading the same UserData instance the main thread
-	/// keeps mutating. The saved epoch is stamped just before the write.
+	/// Runs on the calling thread, reading the same UserData instance the main thread mutates.
+	/// The saved epoch is stamped just before the write.
 	/// </summary>
 	void SaveThread()
 	{
@@ -1694,16 +1693,15 @@ public class UserAssets : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Same sequence as _Loading but synchronous. Handlers queued by RunAfterLoad fire before
-	/// isLoaded turns true, so a handler that reads isLoaded-guarded properties still sees the
-	/// unloaded values (0 coins, false popups).
+	/// Same sequence as _Loading but synchronous. Handlers queued by RunAfterLoad fire after
+	/// isLoaded turns true, so they see the loaded values.
 	/// </summary>
 	public static void Load(UserAssets obj)
 	{
 		obj.data = Load();
 
-		obj.OnLoadingFinished(EventArgs.Empty);
 		obj.isLoaded = true;
+		obj.OnLoadingFinished(EventArgs.Empty);
 	}
 
 	/// <summary>
