@@ -1675,7 +1675,7 @@ public class GameStage : MonoBehaviour, ISavedGame
 	public void InitGame()
 	{
 		stage = 0;
-		countOfBalls = 1;
+		countOfBalls = 1 + (IsInstalledBallSkill(2) ? BALLSKILL_PLUS : 0);
 		bShooting = false;
 		bBallWaiting = false;
 
@@ -1781,10 +1781,9 @@ public class GameStage : MonoBehaviour, ISavedGame
 		{
 			GameObject obj = kv.Value;
 			GeneralBrick brick = obj.GetComponent<GeneralBrick>();
-			// Continuing clears the units whose x is between countOfColumns-1 and
-			// countOfColumns+1, which is meant to cover the bottom rows.
-			if(brick.x >= GameDirector.Instance.playgroundSetting.countOfColumns - 1
-				 && brick.x <= GameDirector.Instance.playgroundSetting.countOfColumns + 1)
+			// Continuing clears the bottom three rows (x is the row index).
+			if(brick.x >= GameDirector.Instance.playgroundSetting.countOfRows - 3
+				 && brick.x <= GameDirector.Instance.playgroundSetting.countOfRows - 1)
 			{
 				bricksToRemove.Add(obj);
 			}
