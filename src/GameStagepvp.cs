@@ -294,8 +294,10 @@ public class GameStagepvp : MonoBehaviour {
 			objPVPEndPopup.GetComponent<UIPopupEndPVP> ().SetOpponentLeft (true);
 		} else if (this.isMeRematch) {
 			ShowPopupMsgBoxOpponentLeft ();
-		} else if (!isStarted || this.lobbyUI != null || GameDirector.Instance.dialogs.IsTopDialog ("CanvasPopupWaitingPVP")) {
-			this.lobbyUI.OnOpponentLeft ();
+		} else if (!isStarted && (this.lobbyUI != null || GameDirector.Instance.dialogs.IsTopDialog ("CanvasPopupWaitingPVP"))) {
+			UIPopupPVPWaiting lobby = this.lobbyUI != null ? this.lobbyUI : GameDirector.Instance.dialogs.GetTopDialog ("CanvasPopupWaitingPVP").GetComponent<UIPopupPVPWaiting> ();
+			if (lobby != null)
+				lobby.OnOpponentLeft ();
 		} else if (!isStarted || GameDirector.Instance.pvpgame.opponentPoint <= 0) {
 			ShowPopupMsgBoxOpponentLeft ();
 		}
@@ -566,7 +568,7 @@ public class GameStagepvp : MonoBehaviour {
 
 		this.isFreeGatherBalls = true;
 
-		countOfBalls = INIT_COUNT_BALLS_PVP;
+		countOfBalls = INIT_COUNT_BALLS_PVP + (IsInstalledBallSkill (2) ? BALLSKILL_PLUS : 0);
 		IsGameEnd = false;
 		bShooting = false;
 		bBallWaiting = false;
