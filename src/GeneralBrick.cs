@@ -92,6 +92,7 @@ public class GeneralBrick : BrickAdjustment
 	#region duration
 
 	int _duration;
+	bool _isCleared = false;
 	public int duration {
 		get {
 			return this._duration;
@@ -100,7 +101,8 @@ public class GeneralBrick : BrickAdjustment
 			this._duration = value;
 			// Any value at or below zero clears the brick, so overkill damage from one hit still
 			// clears it once.
-			if (this.duration <= 0) {
+			if (this.duration <= 0 && !this._isCleared) {
+				this._isCleared = true;
 				ClearBrick ();
 			}
 
