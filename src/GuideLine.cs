@@ -71,9 +71,9 @@ public class GuideLine
             else
             {
                 RaycastHit2D hit = Physics2D.Raycast(origin, direction, distance, layerMask);
-                // Throws if the ray hits nothing, even though the end point lies outside the play
-                // area.
-                if (hit.collider.gameObject.tag == "cage2")
+                // A ray that hits nothing falls through to the bounce cast below, even though the
+                // end point lies outside the play area.
+                if (hit.collider != null && hit.collider.gameObject.tag == "cage2")
                 {
                     distance = hit.distance;
                     listLength.Add(distance);
