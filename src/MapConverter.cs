@@ -42,6 +42,10 @@ public class MapConverter : MonoBehaviour
             string originalMapPath = string.Format("map_ori/mapdata{0}", stage);
 
             string text = ReadFile(stage, originalMapPath);
+            if (text == null)
+            {
+                continue;
+            }
 
             OriginalMap o = TextToOriginalObject(text);
 
