@@ -12,6 +12,7 @@ public class OpponentProxyFakeABB : OpponentProxyFakeBase
 	private int maxpoint = 0;
 	private int opPoint = 0;
 	private int to = 3;
+	private Coroutine playRoutine = null;
 
 	protected override bool OnRoomConnected()
 	{
@@ -86,7 +87,8 @@ public class OpponentProxyFakeABB : OpponentProxyFakeBase
 	{
 		to=0;
 		opPoint = 0;
-		StartCoroutine(_play());
+		if( playRoutine != null ) StopCoroutine(playRoutine);
+		playRoutine = StartCoroutine(_play());
 	}
 
 	private IEnumerator _play()

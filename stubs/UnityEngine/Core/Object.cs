@@ -102,5 +102,7 @@ namespace UnityEngine
 			EngineHost.Step(co);
 			return co;
 		}
+
+		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 	}
 }
