@@ -226,6 +226,8 @@ public class PVPPlayerListLoader : DBBase
             else
             {
                 Debug.Log(responseObject.Exception);
+                isLoading = false;
+                OnLoadCompleted(new EventArgs(false));
             }
 
             isLoading = false;
