@@ -22,7 +22,7 @@ namespace RaldaNo.Util
 		{
 			CsvData csvData = new CsvData ();
 			try{
-                string[] lines = csv.Split ('\n');
+                string[] lines = csv.Split (new char[]{ '\r', '\n' });
 				foreach (string line in lines) {
 					// Empty fields are dropped, so ",a,b" yields key "a". Columns after the second
 					// are ignored.
