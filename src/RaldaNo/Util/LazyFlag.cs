@@ -78,8 +78,9 @@ namespace RaldaNo.Util
         {
             // Failed loads are silent: the sprite stays null and waiting callbacks are never
             // called.
-            CountryFlag.GetCountryFlagByCode(this._coroutinePlayer, this._countryCode, (Sprite sprite, bool isSuccess)=>{
-                if (isSuccess)
+            string requestedCode = this._countryCode;
+            CountryFlag.GetCountryFlagByCode(this._coroutinePlayer, requestedCode, (Sprite sprite, bool isSuccess)=>{
+                if (isSuccess && requestedCode == this._countryCode)
                 {
                     this._sprite = sprite;
                     this.OnLoadCompleted(sprite, isSuccess);
