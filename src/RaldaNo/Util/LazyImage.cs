@@ -74,8 +74,9 @@ namespace RaldaNo.Util
         private void Loading()
 		{
 			// Only success is stored and reported. On failure, subscribers get no call.
-			LoaderWeb.LoadImage (_coroutinePlayer, _uri, 100, 100, delegate (Sprite sprite, bool isSuccess) {
-				if(isSuccess) {
+			string requestedUri = _uri;
+			LoaderWeb.LoadImage (_coroutinePlayer, requestedUri, 100, 100, delegate (Sprite sprite, bool isSuccess) {
+				if(isSuccess && requestedUri == _uri) {
 					_sprite = sprite;
 					OnLoadCompleted(sprite, isSuccess);
 				}
