@@ -453,7 +453,7 @@ namespace Stage
                             valid = false;
                         }
 
-                        for (int c = 1; c <= width; c++)
+                        for (int c = 1; c <= width && c <= layer.map[rows - r].GetLength(0); c++)
                         {
                             int arg = layer.map[rows - r][c - 1];
                             if (arg > 0 && itemData[c - 1, r - 1] > 0)
@@ -499,6 +499,12 @@ namespace Stage
                                 height,
                                 point.obj));
                             valid = false;
+                        }
+
+                        if (point.x < 1 || point.y < 1 || point.x > itemData.GetLength(0) || point.y > itemData.GetLength(1))
+                        {
+                            valid = false;
+                            continue;
                         }
 
                         if (itemData[point.x - 1, point.y - 1] > 0)
