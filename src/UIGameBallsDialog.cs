@@ -107,6 +107,7 @@ public class UIGameBallsDialog : MonoBehaviour
 
 	private void createImage()
 	{
+		int max_x = 0, max_y = 0;
 		for (int i=0; i<positions.Count; i++) {
 			GameObject obj = new GameObject ("Image_ball" + (i + 1));
 			obj.AddComponent <CanvasRenderer>();
@@ -122,8 +123,10 @@ public class UIGameBallsDialog : MonoBehaviour
 			// Every slot is shifted by the first image's position less two widths, so slot 2 sits
 			// where Image_ball1 lands. With image_w 250 and Image_ball1 at x 0, the slots fall at
 			// -500, -250, 0, 250, 500.
-			int max_x =  (int)this.transform.Find ("Panel/GameObject_balls/Image_ball1").gameObject.transform.localPosition.x;
-			int max_y =  (int)this.transform.Find ("Panel/GameObject_balls/Image_ball1").gameObject.transform.localPosition.y;
+			if (i == 0) {
+				max_x =  (int)this.transform.Find ("Panel/GameObject_balls/Image_ball1").gameObject.transform.localPosition.x;
+				max_y =  (int)this.transform.Find ("Panel/GameObject_balls/Image_ball1").gameObject.transform.localPosition.y;
+			}
 
 			this.positions [i].x += max_x - image_w * 2;
 			this.positions [i].y = max_y;
