@@ -14,6 +14,7 @@ public class UIGamePlay : MonoBehaviour {
     /// </summary>
     private Color _normalColor = new Color(102.0f / 256.0f, 65.0f / 256.0f, 39.0f / 256.0f);
     private Color _doubleColor = Color.Lerp(Color.red, Color.yellow, 0.5f);
+    private float _appliedDeviceScale = 1.0f;
 
     public float offsetTop0 = 0.125f;
     public float offsetTop1 = 0.08f;
@@ -586,7 +587,8 @@ public class UIGamePlay : MonoBehaviour {
         }
 
         // 이전에 만든 좀비 디펜스 캔버스 스케일 다름.. 다른방식
-        float deviceScale = deviceAspectRatio * (16.0f / 9.0f);
+        float deviceScale = deviceAspectRatio * (16.0f / 9.0f) / _appliedDeviceScale;
+        _appliedDeviceScale *= deviceScale;
 
         if (playground != null)
         {
@@ -652,8 +654,8 @@ public class UIGamePlay : MonoBehaviour {
         {
             Bounds boundBottomArea = GameDirector.Instance.playgroundSetting.boundBottomArea;
             tBalls.position = new Vector2(boundBottomArea.center.x + offsetBottom3, boundBottomArea.center.y + offsetBottomY0);
-            // Multiplies the current scale rather than setting it, so each call to UpdateSettings
-            // compounds: two calls with deviceScale 0.9 leave 0.81 of the prefab scale.
+            // Multiplies the current scale by the change since the last applied scale, so repeated
+            // calls to UpdateSettings do not compound.
             // UpdateSettings runs from Start, OnValidate and every SettingChanged event.
             tBalls.localScale = tBalls.localScale * deviceScale;
         }
