@@ -139,8 +139,9 @@ public class UIGamePlay99Balls : MonoBehaviour
         _ButtonUndo = transform.Find("ButtonUndo");
         _ButtonPause = transform.Find("ButtonPause");
 
-        // UpdateSettings multiplies the current scales by scaleXY, so each call compounds the
-        // scale. The same applies to OnValidate and each SettingChanged.
+        // UpdateSettings multiplies the current scales by the change in scaleXY since its last
+        // call, so repeated calls do not compound the scale. The same applies to OnValidate and
+        // each SettingChanged.
         UpdateSettings();
         AssetUpdated();
         GameDirector.UpdateUIText(_TextBalls, GameDirector.Instance.stage99balls.countOfBalls.ToString());
@@ -773,9 +774,11 @@ public class UIGamePlay99Balls : MonoBehaviour
             ratio = 1 / ratio;
         }
 
-        // scaleXY is 1 at 9:16. On a 1080x2340 screen it is about 0.82, which shrinks the HUD on
-        // taller screens.
-        float scaleXY = ratio * (16f / 9f);
+        // targetScaleXY is 1 at 9:16. On a 1080x2340 screen it is about 0.82, which shrinks the HUD on
+        // taller screens. scaleXY is the change from the scale already applied.
+        float targetScaleXY = ratio * (16f / 9f);
+        float scaleXY = targetScaleXY / _appliedScaleXY;
+        _appliedScaleXY = targetScaleXY;
 
         if (trBg != null)
         {
@@ -992,4 +995,5 @@ public class UIGamePlay99Balls : MonoBehaviour
     private Color _normalColor = new Color(0.3984375f, 0.25390625f, 0.15234375f);
     private Color _doubleColor = Color.Lerp(Color.red, Color.yellow, 0.5f);
     private float accumulativeTime = 2;
+    private float _appliedScaleXY = 1f;
 }
