@@ -18,6 +18,7 @@ public class UIGamePlayPVP : MonoBehaviour
     public float offsetScoreX = 0;
     public float offsetScoreY = 0;
     private float accumulativeTime = 2;
+    private float _appliedRatioNormalized = 1f;
 
     private Transform _TextCoin;
     private Transform _TextBalls;
@@ -373,7 +374,10 @@ public class UIGamePlayPVP : MonoBehaviour
         }
         // This normalizes against a 9:16 screen, so a 9:16 screen gives 1.0. A 1125x2436 screen
         // gives about 0.4618 * 1.778 = 0.821, which shrinks the widgets scaled below.
-        float ratioDefaultNormalized = ratio * ((float)16f/(float)9);
+        // Only the change since the ratio last applied is multiplied in below, so repeated runs
+        // keep the widgets at the scale for the current screen.
+        float ratioDefaultNormalized = ratio * ((float)16f/(float)9) / _appliedRatioNormalized;
+        _appliedRatioNormalized *= ratioDefaultNormalized;
 
         if (goPlayGround != null)
         {
