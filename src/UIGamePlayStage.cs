@@ -50,6 +50,7 @@ public class UIGamePlayStage : MonoBehaviour
   private int CurrentEffectScore;
   private int TargetEffectScore;
   private int IncrementEffectScore;
+  private Dictionary<Transform, Vector3> _baseScales = new Dictionary<Transform, Vector3> ();
   
 
   public Slider ScoreSlider;
@@ -68,7 +69,7 @@ public class UIGamePlayStage : MonoBehaviour
     TargetEffectScore = score;
     // The step is a tenth of the gap, using integer division, so the counter takes about ten
     // frames to reach the target. Example: going from 0 to 95 uses a step of 9. If the gap is
-    // under 10 the step is 0, and the counter stays below the target until the next score change.
+    // under 10 the step is 0, and the counter then moves by 1 each frame.
     IncrementEffectScore = (TargetEffectScore - CurrentEffectScore) / 10;
   }
   private void UpdateScoreEffect ()
@@ -76,9 +77,9 @@ public class UIGamePlayStage : MonoBehaviour
     if (CurrentEffectScore >= TargetEffectScore)
       return;
 
-    // Adding a fixed step can go past the target (the 0 to 95 example reaches 99), and the bar and
-    // text then show that overshot value.
-    CurrentEffectScore += IncrementEffectScore;
+    // The step is at least 1 and the counter stops at the target, so the bar and text never show
+    // more than was earned.
+    CurrentEffectScore = Mathf.Min (CurrentEffectScore + Mathf.Max (IncrementEffectScore, 1), TargetEffectScore);
     UpdateScore (CurrentEffectScore);
   }
   public void UpdateScore (int score)
@@ -107,15 +108,20 @@ public class UIGamePlayStage : MonoBehaviour
 
       ScoreSlider.value = scoreFloat;  
       
-      // Stars only light up as the rank rises. They are reset together only when the rank drops to
-      // 0, so a drop from 3 to 1 leaves stars 2 and 3 lit.
+      // Stars above the current rank are reset, so a drop from 3 to 1 turns stars 2 and 3 off.
       int currentRank = ScoreForStageMode.GetStarFromScore(0, score, StartScore);
-      if (currentRank == 0)
+      if (currentRank < 1)
       {
         Star1.sprite = Star1.transform.Find("inactive").gameObject.GetComponent<Image>().sprite;
         Star1Effect = false;
+      }
+      if (currentRank < 2)
+      {
         Star2.sprite = Star2.transform.Find("inactive").gameObject.GetComponent<Image>().sprite;
         Star2Effect = false;
+      }
+      if (currentRank < 3)
+      {
         Star3.sprite = Star3.transform.Find("inactive").gameObject.GetComponent<Image>().sprite;
         Star3Effect = false;
       }
@@ -611,6 +617,17 @@ public class UIGamePlayStage : MonoBehaviour
   }
 
 
+  private Vector3 BaseScale (Transform t)
+  {
+    Vector3 s;
+    if (!_baseScales.TryGetValue (t, out s))
+    {
+      s = t.localScale;
+      _baseScales[t] = s;
+    }
+    return s;
+  }
+
   void UpdateSettings ()
   {
     if (GameDirector.Instance == null ||
@@ -704,9 +721,9 @@ public class UIGamePlayStage : MonoBehaviour
     {
       Bounds bBottomArea = GameDirector.Instance.playgroundSetting.boundBottomArea;
       _TextBallsT.position = new Vector2 (bBottomArea.center.x + this.offsetBottom3, bBottomArea.center.y + this.offsetBottomY0);
-        // These multiply the current scale instead of setting it, so every call through OnValidate
-        // or a settings change makes the scale grow again.
-        _TextBallsT.localScale = _TextBallsT.localScale * ratioFactor;
+        // These scale from the size first seen, so repeated calls through OnValidate or a settings
+        // change give the same result.
+        _TextBallsT.localScale = BaseScale (_TextBallsT) * ratioFactor;
     }
 
     //
@@ -719,7 +736,7 @@ public class UIGamePlayStage : MonoBehaviour
       // edge. Example: offsetBottom0 = 0.11 places the bag button 11% of the way across.
       Vector2 p = new Vector2 (bBottomArea.min.x + 2 * bBottomArea.extents.x * this.offsetBottom0, bBottomArea.center.y);
       _ButtonBagT.position = p;
-      _ButtonBagT.localScale = _ButtonBagT.localScale * ratioFactor;
+      _ButtonBagT.localScale = BaseScale (_ButtonBagT) * ratioFactor;
     }
     //
     // Speed Button UI
@@ -729,7 +746,7 @@ public class UIGamePlayStage : MonoBehaviour
       Bounds bBottomArea = GameDirector.Instance.playgroundSetting.boundBottomArea;
       Vector2 p = new Vector2 (bBottomArea.min.x + 2 * bBottomArea.extents.x * this.offsetBottom1, bBottomArea.center.y);
       _ButtonSpeedT.position = p;
-      _ButtonSpeedT.localScale = _ButtonSpeedT.localScale * ratioFactor;
+      _ButtonSpeedT.localScale = BaseScale (_ButtonSpeedT) * ratioFactor;
     }
     //
     // Skip Next Button UI
@@ -739,7 +756,7 @@ public class UIGamePlayStage : MonoBehaviour
       Bounds bBottomArea = GameDirector.Instance.playgroundSetting.boundBottomArea;
       Vector2 p = new Vector2 (bBottomArea.min.x + 2 * bBottomArea.extents.x * this.offsetBottom2, bBottomArea.center.y);
       _ButtonSkipNextT.position = p;
-      _ButtonSkipNextT.localScale = _ButtonSkipNextT.localScale * ratioFactor;
+      _ButtonSkipNextT.localScale = BaseScale (_ButtonSkipNextT) * ratioFactor;
     }
     //
     // Undo Button UI
@@ -749,7 +766,7 @@ public class UIGamePlayStage : MonoBehaviour
       Bounds bBottomArea = GameDirector.Instance.playgroundSetting.boundBottomArea;
       Vector2 p = new Vector2 (bBottomArea.min.x + 2 * bBottomArea.extents.x * this.offsetBottom4, bBottomArea.center.y);
       _ButtonUndoT.position = p;
-      _ButtonUndoT.localScale = _ButtonUndoT.localScale * ratioFactor;
+      _ButtonUndoT.localScale = BaseScale (_ButtonUndoT) * ratioFactor;
     }
 
     //
@@ -774,7 +791,7 @@ public class UIGamePlayStage : MonoBehaviour
       _TargetPanelT.position = p;
       // The top panels are only stretched in width, so their height stays the same on every screen
       // shape.
-      _TargetPanelT.localScale = new Vector2 (_TargetPanelT.localScale.x * ratioFactor, _TargetPanelT.localScale.y);
+      _TargetPanelT.localScale = new Vector2 (BaseScale (_TargetPanelT).x * ratioFactor, BaseScale (_TargetPanelT).y);
     }
     //
     // Top Score Panel UI
@@ -784,7 +801,7 @@ public class UIGamePlayStage : MonoBehaviour
       Bounds bTopArea = GameDirector.Instance.playgroundSetting.boundTopArea;
       Vector2 p = new Vector2 (bTopArea.min.x + 2 * bTopArea.extents.x * this.offsetTop4, bTopArea.center.y);
       _ScorePanelT.position = p;
-      _ScorePanelT.localScale = new Vector2 (_ScorePanelT.localScale.x * ratioFactor, _ScorePanelT.localScale.y);
+      _ScorePanelT.localScale = new Vector2 (BaseScale (_ScorePanelT).x * ratioFactor, BaseScale (_ScorePanelT).y);
       
     }
     //
@@ -795,7 +812,7 @@ public class UIGamePlayStage : MonoBehaviour
       Bounds bTopArea = GameDirector.Instance.playgroundSetting.boundTopArea;
       Vector2 p = new Vector2 (bTopArea.min.x + 2 * bTopArea.extents.x * this.offsetTop7, bTopArea.center.y);
       _GoldT.position = p;
-        _GoldT.localScale = new Vector2 (_GoldT.localScale.x * ratioFactor, _GoldT.localScale.y);
+        _GoldT.localScale = new Vector2 (BaseScale (_GoldT).x * ratioFactor, BaseScale (_GoldT).y);
     }
     //
     // TextCoin UI
@@ -805,7 +822,7 @@ public class UIGamePlayStage : MonoBehaviour
       Bounds bTopArea = GameDirector.Instance.playgroundSetting.boundTopArea;
       Vector2 p = new Vector2 (bTopArea.min.x + 2 * bTopArea.extents.x * this.offsetTop8, bTopArea.center.y);
       _TextCoinT.position = p;
-      _TextCoinT.localScale = _TextCoinT.localScale * ratioFactor;
+      _TextCoinT.localScale = BaseScale (_TextCoinT) * ratioFactor;
     }
     //
     // Top Pause Button UI
@@ -815,7 +832,7 @@ public class UIGamePlayStage : MonoBehaviour
       Bounds bTopArea = GameDirector.Instance.playgroundSetting.boundTopArea;
       Vector2 p = new Vector2 (bTopArea.min.x + 2 * bTopArea.extents.x * this.offsetTop9, bTopArea.center.y);
       _ButtonPauseT.position = p;
-      _ButtonPauseT.localScale = _ButtonPauseT.localScale * ratioFactor;      
+      _ButtonPauseT.localScale = BaseScale (_ButtonPauseT) * ratioFactor;
     }
 
   }
