@@ -89,7 +89,7 @@ public class UIGameSettingPanel99Balls : MonoBehaviour
             if (target == null)
             {
                 Debug.Log("RegistInputListener Failed: not found name'" + kv.Key + "'");
-                return;
+                continue;
             }
 
             var inp = target.GetComponent<InputField>();
