@@ -85,11 +85,11 @@ public class UIMainAdjustment : MonoBehaviour {
 
 		// Moves the top bar by half of (gap minus its height) so it stays centred in the gap it
 		// will fill.
-		Vector3 topNewPosition = MainCam.ScreenToWorldPoint(new Vector3(sPosTop.x, sPosTop.y + ((gapTop - rectTop.sizeDelta.y) /2), 0));
+		Vector3 topNewPosition = MainCam.ScreenToWorldPoint(new Vector3(sPosTop.x, sPosTop.y + ((gapTop - rectTop.sizeDelta.y) /2) * ((float)Screen.width / 1080f), 0));
 		// Z is reset because ScreenToWorldPoint with depth 0 lands on the camera plane.
 		topNewPosition.z = 0;
 		trnTop.position = topNewPosition;
-		Vector3 bottomNewPosition = MainCam.ScreenToWorldPoint(new Vector3(sPosBottom.x, sPosBottom.y - ((gapBottom - rectBottom.sizeDelta.y) /2), 0));
+		Vector3 bottomNewPosition = MainCam.ScreenToWorldPoint(new Vector3(sPosBottom.x, sPosBottom.y - ((gapBottom - rectBottom.sizeDelta.y) /2) * ((float)Screen.width / 1080f), 0));
 		bottomNewPosition.z = 0;
 		trnBottom.position = bottomNewPosition;
 
