@@ -308,6 +308,11 @@ public class UIMapStage : MonoBehaviour
 		// Reloads the bracket from the updated rewarded total, giving the next star goal and coin
 		// label.
 		Dictionary <string, string> csv1DData = starCoinData.GetWrapKey (GameDirector.Instance.asset.RewardedStarMax.ToString ());
+		if (int.Parse (csv1DData ["nextKey"]) == 0) {
+			GameDirector.UpdateUIText (_TextCoin, "0");
+			this.isEndRewardStar = true;
+			return;
+		}
 		starMax = int.Parse (csv1DData ["nextKey"]) - int.Parse (csv1DData ["prevKey"]);
 		GameDirector.UpdateUIText (_TextCoin, "x" + starCoinData.GetValue (csv1DData ["nextKey"]));
 	}

@@ -67,6 +67,20 @@ namespace Tests
 			Assert.Matches(@"ui_main/TextHeartTimeRemain: 29:[45]\d", last);
 		}
 
+		// The map's last star reward (100 stars, 500 coins) ends the trade: no next tier, so the button stays off.
+		[Fact]
+		public void TheLastStarRewardEndsTheTrade()
+		{
+			string data = HostRun.PastTutorial();
+			HostRun.Play(data, Cmds("wait 3", "click ui_main/ButtonStart99Balls", "wait 2", "show CanvasSettingChange",
+				Enumerable.Repeat("click CanvasSettingChange/Button_ADMINGETSTAR", 7).ToArray(), "click CanvasSettingChange/Button_ADMINCOIN"));
+			string run = HostRun.Play(data, Cmds("wait 3", "click ui_main/ButtonStartStage", "wait 2",
+				Enumerable.Repeat(new[] { "click CanvasStageMap/RewardCoinContainer/ButtonReward", "wait 2" }, 7).SelectMany(c => c).ToArray(), "buttons", "screen"));
+			Assert.Contains("ch_stars=-25, ch_rs2=500", run);
+			Assert.Contains("RewardCoinContainer/ButtonReward (disabled)", run);
+			Assert.Contains("RewardCoinContainer/TextCoin: 0\n", run.Replace("\r", ""));
+		}
+
 		// Stage 5's map has 9 rows: its bottom 7 fill the board at the start and the next row comes in after a shot.
 		[Fact]
 		public void ALongMapFeedsOneRowATurn()
