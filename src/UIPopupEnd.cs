@@ -113,22 +113,15 @@ public class UIPopupEnd : MonoBehaviour
             else if(GameDirector.Instance.stage.ranking.isLoading)
             {
                 RankingLoading.SetActive(true);
-                // These lambdas are never unsubscribed. They keep this dialog referenced, and they
-                // touch its objects if the ranking loads after it is destroyed.
-                GameDirector.Instance.stage.ranking.RankingLoaded += (sender, e) => {
-                    RankingAuth.SetActive(true);
-                    RankingLoading.SetActive(false);
-                    UpdateRankAuth();
-                };
+                // The handler is removed when it runs and when this dialog is destroyed.
+                GameDirector.Instance.stage.ranking.RankingLoaded -= OnRankingLoaded;
+                GameDirector.Instance.stage.ranking.RankingLoaded += OnRankingLoaded;
             }
             else
             {
                 RankingLoading.SetActive(true);
-                GameDirector.Instance.stage.ranking.RankingLoaded += (sender, e) => {
-                    RankingAuth.SetActive(true);
-                    RankingLoading.SetActive(false);
-                    UpdateRankAuth();
-                };
+                GameDirector.Instance.stage.ranking.RankingLoaded -= OnRankingLoaded;
+                GameDirector.Instance.stage.ranking.RankingLoaded += OnRankingLoaded;
                 GameDirector.Instance.stage.ranking.ReportScoreAndGetRecord();
             }
                 
@@ -139,6 +132,14 @@ public class UIPopupEnd : MonoBehaviour
             RankingNoAuth.SetActive(true);
             RankingLoading.SetActive(false);
         }
+    }
+
+    private void OnRankingLoaded(object sender, EventArgs e)
+    {
+        GameDirector.Instance.stage.ranking.RankingLoaded -= OnRankingLoaded;
+        RankingAuth.SetActive(true);
+        RankingLoading.SetActive(false);
+        UpdateRankAuth();
     }
 
     private void UpdateRankAuth()
@@ -260,6 +261,13 @@ public class UIPopupEnd : MonoBehaviour
     }
     void OnDestroy()
     {
+        // (object): the stage may be destroyed first when the scene unloads, and its ranking
+        // still holds the handler then.
+        if (GameDirector.Instance != null && (object)GameDirector.Instance.stage != null
+            && GameDirector.Instance.stage.ranking != null)
+        {
+            GameDirector.Instance.stage.ranking.RankingLoaded -= OnRankingLoaded;
+        }
         // The director may already be torn down when the scene unloads, so the unsubscribe is
         // skipped then.
         if (GameDirector.Instance == null || GameDirector.Instance.dialogs == null)
