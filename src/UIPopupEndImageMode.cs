@@ -441,13 +441,14 @@ public class UIPopupEndImageMode : MonoBehaviour
 	{
 		GameDirector.Instance.PlaySoundButtonClick();
 
+		BtnRetry.interactable = false;
+		BtnNext.interactable = false;
+		BtnClose.interactable = false;
+
 		// 보너스 룰렛 체크
 		if(CheckReward(GoNext)) return;
 
 		GoNext();
-		BtnRetry.interactable = false;
-		BtnNext.interactable = false;
-		BtnClose.interactable = false;
 	}
 
 	void GoNext()
