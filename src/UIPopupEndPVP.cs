@@ -475,13 +475,13 @@ public class UIPopupEndPVP : UIDialogBase
             if (rank_gap > 0)
             {
                 imageGap.color = Color.green;
+                imageGap.transform.localRotation = Quaternion.identity;
             }
             else
             {
                 imageGap.color = Color.red;
-                // The rotation adds to the current one, so a second call with a negative gap would
-                // turn the arrow back upright.
-                imageGap.transform.Rotate(0f, 0f, 180f);
+                // The rotation is set outright, so repeated calls leave the arrow upside down.
+                imageGap.transform.localRotation = Quaternion.Euler(0f, 0f, 180f);
             }
         }
 
