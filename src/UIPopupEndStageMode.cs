@@ -236,6 +236,10 @@ public class UIPopupEndStageMode : MonoBehaviour
             {
                 IsProgressDone = true;
             }
+            if (slider != null)
+            {
+                slider.value = progress;
+            }
 		}
 		delta += Time.deltaTime;
 
@@ -626,11 +630,19 @@ public class UIPopupEndStageMode : MonoBehaviour
         _ButtonReward.Find("Text").GetComponent<Text>().color = Color.grey;
 
         // Restarts the coin slider and loads the next tier now that RewardedStarMax has moved.
-        // When there is no next tier, starMax becomes negative.
+        // When there is no next tier, the coin reward is ended for this popup.
         IsProgressDone_reward = false;
         var starwrap = starCoinData.GetWrapKey(GameDirector.Instance.asset.RewardedStarMax.ToString());
-        starMax = int.Parse(starwrap["nextKey"]) - int.Parse(starwrap["prevKey"]);
-        GameDirector.UpdateUIText(_TextCoin, "x" + starCoinData.GetValue(starwrap["nextKey"]));       
+        if(int.Parse(starwrap["nextKey"]) == 0)
+        {
+            GameDirector.UpdateUIText(_TextCoin, "0");
+            isEndRewardStar = true;
+        }
+        else
+        {
+            starMax = int.Parse(starwrap["nextKey"]) - int.Parse(starwrap["prevKey"]);
+            GameDirector.UpdateUIText(_TextCoin, "x" + starCoinData.GetValue(starwrap["nextKey"]));       
+        }
     }
 
     public void OnClickGetCoin()
