@@ -45,7 +45,7 @@ public class UIPopupLoading : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		accTime += Time.fixedUnscaledDeltaTime;
+		accTime += Time.unscaledDeltaTime;
 		if (accTime > 0.5f)
 		{
 			timeoutSeconds -= accTime;
