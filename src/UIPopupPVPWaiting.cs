@@ -32,6 +32,7 @@ public class UIPopupPVPWaiting : UIDialogBase {
 
     int currentIndex = -1;
     bool isStartPVE;
+    bool isMatched;
     bool isRotate = false;
 
     float agg;
@@ -41,6 +42,7 @@ public class UIPopupPVPWaiting : UIDialogBase {
     public void ShowMatchOpponent(Action action) {
         //강제로 멈추기 때문에 무조건 이 부분으로 진입하도록 함.
         isRotate = false;
+        isMatched = true;
         StartCoroutine(Matched(action));
     }
 
@@ -209,8 +211,8 @@ public class UIPopupPVPWaiting : UIDialogBase {
         }
 
         // Integer seconds truncate: with maxTimeout 10 this fires once 10000 ms have passed.
-        // isStartPVE stops it from firing again.
-        if (MapLoader.config != null && MapLoader.config.pvp.mode == 1 && !isStartPVE && (int)((nowEpochMilliseconds - startEpoch) / 1000) >= maxTimeout) {
+        // isStartPVE stops it from firing again, and isMatched once a real opponent is matched.
+        if (MapLoader.config != null && MapLoader.config.pvp.mode == 1 && !isStartPVE && !isMatched && (int)((nowEpochMilliseconds - startEpoch) / 1000) >= maxTimeout) {
 
             // Without replay logs no computer opponent can run.
             if (GameDirector.Instance.pvplogloader.loadFail) {
