@@ -1365,11 +1365,10 @@ public class GameStagestage : MonoBehaviour, ISavedGame
 		{
 			GameObject objBrick = pair.Value;
 			GeneralBrick brick = objBrick.GetComponent<GeneralBrick>();
-			// With row values 0 to countOfColumns+1 allowed, this picks bricks in the rows near
-			// the bottom. The x field holds the row index, because the bricks are built as
-			// NewBrick(row, column).
-			if (brick.x >= GameDirector.Instance.playgroundSetting.countOfColumns - 1
-			    && brick.x <= GameDirector.Instance.playgroundSetting.countOfColumns + 1)
+			// Continuing clears the bottom three rows. The x field holds the row index, because the
+			// bricks are built as NewBrick(row, column).
+			if (brick.x >= GameDirector.Instance.playgroundSetting.countOfRows - 3
+			    && brick.x <= GameDirector.Instance.playgroundSetting.countOfRows - 1)
 			{
 				bricksToRemove.Add (objBrick);
 			} 
