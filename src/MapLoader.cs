@@ -190,7 +190,7 @@ public class MapLoader
 						 isValid = false;
 					}
 					
-					for(int column=1; column <= columns; column++) {
+					for(int column=1; column <= columns && column <= layer.map[layerRows-row].GetLength(0); column++) {
 						int cell = layer.map[layerRows-row][column-1];
 						if( cell>0 && ocupied[column-1, row-1]>0 ) {
 							 Debug.Log( string.Format("[MV] MAP[{0}] Duplicated Item[{1}] <color=red>WARN</color> pos({2}, {3})", id, layer.name, column, row) );
@@ -213,6 +213,11 @@ public class MapLoader
 					if( rows<point.y ) {
 						 Debug.Log( string.Format("[MV] MAP[{0}] SizeFit Layer[{1}] <color=red>FAIL</color> {5}[{3}, {2}] greater than size[{3}, {4}] ", id, layer.name, point.y, point.x, rows, point.obj) );
 						 isValid = false;
+					}
+
+					if( point.x < 1 || point.y < 1 || point.x > ocupied.GetLength(0) || point.y > ocupied.GetLength(1) ) {
+						isValid = false;
+						continue;
 					}
 
 					if( ocupied[point.x-1, point.y-1]>0 ) {

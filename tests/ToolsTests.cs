@@ -15,7 +15,8 @@ namespace Tests
 		}
 
 		// Job 23: no local config: the remote address fails and the built-in config is used (it has no map 21);
-		// a local config.yaml is read first: its maps validate (21 good, 22 too wide) and the stage comes from it.
+		// the legacy converter skips the stages it has no map for; a local config.yaml is read first: its maps validate
+		// (21 good, 22 too wide, 23 with a short row checked to its end) and the stage comes from it.
 		[Fact]
 		public void MapConfigChainValidatorAndConverter()
 		{
@@ -25,18 +26,21 @@ namespace Tests
 			Assert.Contains("Cannot resolve destination host", o);
 			Assert.Contains("[MV] MAP[21] Loading TEST: <color=red>FAIL</color>", o);
 			Assert.Contains("- [1, 1, 2, 1, 3, 1, 1]", File.ReadAllText(Path.Combine(bare, "abb_0001.yaml")));
+			Assert.DoesNotContain("[ERR]", o);
 
 			string data = HostRun.NewData();
 			Directory.CreateDirectory(Path.Combine(data, "maps"));
-			File.WriteAllText(Path.Combine(data, "config.yaml"), "repository:\n- location: local\n  path: maps\n  min: 21\n  max: 22\n");
+			File.WriteAllText(Path.Combine(data, "config.yaml"), "repository:\n- location: local\n  path: maps\n  min: 21\n  max: 23\n");
 			File.WriteAllText(Path.Combine(data, "maps", "abb_0021.yaml"), Map(2));
 			File.WriteAllText(Path.Combine(data, "maps", "abb_0022.yaml"), Map(2, "  - [1, 1, 1, 1, 1, 1, 1, 1]\n"));
+			File.WriteAllText(Path.Combine(data, "maps", "abb_0023.yaml"), Map(2, "  - [1, 1, 1]\n"));
 			File.WriteAllText(Path.Combine(data, "maps", "stage_0001.yaml"), Map(2));
 			o = HostRun.PlayWith(data, "--scene test", "frames 2");
 			Assert.DoesNotContain("Read local config fail", o);
 			Assert.Contains("[MV] MAP[21] TEST Result:<color=green>SUCCESS</color>", o);
 			Assert.Contains("[MV] MAP[22] SizeFit Layer[kind] <color=red>FAIL</color>", o);
 			Assert.Contains("[MV] MAP[22] TEST Result:<color=red>FAIL</color>", o);
+			Assert.Contains("[MV] MAP[23] TEST Result:", o);
 			Assert.Contains("CanvasPopupGameBeginStage(Clone)/TextMission: x 3", HostRun.Play(data, "wait 3", "screen"));
 		}
 
