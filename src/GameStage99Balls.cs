@@ -176,9 +176,9 @@ public class GameStage99Balls : MonoBehaviour {
 	public void InitGame()
 	{
 		if (GameDirector.Instance.GameMode == "99balls") {
-			countOfBalls = INIT_COUNT_BALLS_99BALLS;
+			countOfBalls = INIT_COUNT_BALLS_99BALLS + (IsInstalledBallSkill (2) ? BALLSKILL_PLUS : 0);
 		} else {
-			countOfBalls = INIT_COUNT_BALLS_IMAGEMODE;
+			countOfBalls = INIT_COUNT_BALLS_IMAGEMODE + (IsInstalledBallSkill (2) ? BALLSKILL_PLUS : 0);
 		}
 		IsGameEnd = false;
 

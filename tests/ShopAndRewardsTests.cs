@@ -78,6 +78,17 @@ namespace Tests
 			Assert.Contains("CanvasGame/TextBalls: 4", o);
 		}
 
+		// The PLUS ball's 3 balls stay when the tuning panel restarts the 99 balls board.
+		[Fact]
+		public void PlusBallKeepsItsBallsWhenTheBoardRestarts()
+		{
+			var cmds = new[] { "wait 3", "click ui_main/ButtonBalls", "wait 1" }.Concat(Repeat("click CanvasBallsDialog/ButtonPrev", 20))
+				.Concat(new[] { "click CanvasBallsDialog/ButtonConfirm", "wait 1", "click ui_main/ButtonStart99Balls", "wait 3", "show CanvasSettingChange",
+					"set CanvasSettingChange/Panel/InputField_genBrick_dur_inline 1", "wait 2", "screen" });
+			string o = HostRun.Play(HostRun.PastTutorial("show CanvasSettingChange", "click CanvasSettingChange/Button_ADMINGETBALLALL"), cmds.ToArray());
+			Assert.Contains("CanvasGame/TextBalls: 102", After(o, "[scene play99balls]"));
+		}
+
 		// Job 19: each position maps to its ad: the main bottom reward ad runs its reward; in a stage the top
 		// banner shows, and resuming from pause shows the stage interstitial, which ends when the app comes back.
 		[Fact]
