@@ -24,6 +24,7 @@ public class OpponentProxyLogPlayerABB : OpponentProxyFakeBase
     private bool playerMatchReady;
     private bool engineMatchReady;
     private bool bSendRematch;
+    private Coroutine playRoutine;
     public SchemaLambdaLogTable log;
 
     public OpponentProxyLogPlayerABB()
@@ -210,7 +211,8 @@ public class OpponentProxyLogPlayerABB : OpponentProxyFakeBase
         //play _playPVE
         if (GameDirector.Instance.pvplogloader.isLoaded)
         {
-            GameDirector.Instance.StartCoroutine(_playPVE());
+            if (playRoutine != null) GameDirector.Instance.StopCoroutine(playRoutine);
+            playRoutine = GameDirector.Instance.StartCoroutine(_playPVE());
         }
         else
         {
@@ -222,7 +224,8 @@ public class OpponentProxyLogPlayerABB : OpponentProxyFakeBase
 
     private void GameDirector_Instance_pvplogplayer_LoadCompleted(object sender, EventArgs e)
     {
-        GameDirector.Instance.StartCoroutine(_playPVE());
+        if (playRoutine != null) GameDirector.Instance.StopCoroutine(playRoutine);
+        playRoutine = GameDirector.Instance.StartCoroutine(_playPVE());
         GameDirector.Instance.pvplogloader.LoadCompleted -= GameDirector_Instance_pvplogplayer_LoadCompleted;
     }
 
