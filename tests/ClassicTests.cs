@@ -33,7 +33,7 @@ namespace Tests
 		// The brick labels of a screen, sorted (the restored board makes its labels in another order).
 		static string Bricks(string screen) { return string.Join(" ", Regex.Match(screen, "bricks: (.*)").Groups[1].Value.Split(' ').OrderBy(x => x)); }
 
-		// Job 5: a new game has a row; a shot ends its turn: the stage and best go up and a new row comes.
+		// A new game has a row; a shot ends its turn: the stage and best go up and a new row comes.
 		[Fact]
 		public void ShotEndsTheTurnAndTheNextRowComes()
 		{
@@ -48,7 +48,7 @@ namespace Tests
 			Assert.Matches(@"bricks: \d", after);
 		}
 
-		// Job 6: rows reach the bottom → continue for 600 coins clears the bottom rows; the next game over asks
+		// Rows reach the bottom → continue for 600 coins clears the bottom rows; the next game over asks
 		// 1,200; declined → the end popup (stage, weekly rank from the leaderboard; an ad spins the coin roulette) → main.
 		[Fact]
 		public void GameOverContinuesForCoinsThenEndsToMain()
@@ -67,7 +67,7 @@ namespace Tests
 			Assert.Matches(@"ui_main/TextCoin: (4[2-9]\d|[5-7]\d\d)\n", Last(o));  // 400 and the end roulette's 20-300
 		}
 
-		// Job 7: after two turns the game is quit; on the next start Continue brings back stage, balls and board;
+		// After two turns the game is quit; on the next start Continue brings back stage, balls and board;
 		// New starts over at stage 1.
 		[Fact]
 		public void QuitGameContinuesOnNextStartAndNewStartsOver()
@@ -85,7 +85,7 @@ namespace Tests
 			Assert.Contains("CanvasGame/TextStage: 1\n", fresh);
 		}
 
-		// Job 8: undo (600 coins) takes the shot back; gathering the balls brings the next row.
+		// Undo (600 coins) takes the shot back; gathering the balls brings the next row.
 		[Fact]
 		public void UndoTakesTheShotBackAndGatherGoesOn()
 		{
@@ -99,7 +99,7 @@ namespace Tests
 			Assert.Contains("CanvasGame/TextStage: 2\n", next);
 		}
 
-		// Job 8: speed-up bought for 600 coins shows 06:59 counting down (mm:ss, by the clock); with too few
+		// Speed-up bought for 600 coins shows 06:59 counting down (mm:ss, by the clock); with too few
 		// coins left, a second purchase (undo) opens the shop instead.
 		[Fact]
 		public void SpeedUpRunsItsTimerAndTooFewCoinsOpenTheShop()
@@ -111,7 +111,7 @@ namespace Tests
 			Assert.Contains("CanvasShopDialog(Clone)", Last(o));
 		}
 
-		// Job 9: remove 5, balls ×2 and line up spend 300/200/300 coins; all clear (600) with 200 left opens the
+		// Remove 5, balls ×2 and line up spend 300/200/300 coins; all clear (600) with 200 left opens the
 		// shop, whose ad roulette earns coins until the shop closes itself and all clear runs.
 		[Fact]
 		public void BagItemsSpendCoinsAndTheShopRetriesAllClear()

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Jobs 10–11 (99 balls, brick art, challenge), played from the start: a new profile plays the tutorial's first shot,
+	// 99 balls, brick art and challenge, played from the start: a new profile plays the tutorial's first shot,
 	// leaves it by pause → Main, and picks the mode on the main menu. The tester's panel (CanvasSettingChange) eases the board:
 	// bricks of 1, no items (so no holes swallowing the balls: the image boards come out the same each time).
 	public class ImageAnd99BallsTests
@@ -28,7 +28,7 @@ namespace Tests
 			return int.Parse(m[m.Count - 1].Groups[1].Value.Replace(",", ""));
 		}
 
-		// Job 10: one volley of 99 balls; the session adds to the 4000 the admin button gave; the popup counts up to x1,
+		// One volley of 99 balls; the session adds to the 4000 the admin button gave; the popup counts up to x1,
 		// the roulette pays its coins and takes 4000 back; Game plays again from the rest, Main goes back.
 		[Fact]
 		public void NinetyNineBallsScoreTurnsIntoRouletteCoins()
@@ -68,7 +68,7 @@ namespace Tests
 			Assert.Equal(99, Last(o.Substring(cut), "CanvasGame/TextBalls: "));
 		}
 
-		// Job 11: main → Brick Art → picture 1 (the blank art gives an 8×8 block); 3 rounds; the share destroyed gives the stars
+		// Main → Brick Art → picture 1 (the blank art gives an 8×8 block); 3 rounds; the share destroyed gives the stars
 		// (50/60/70 %); Retry plays it again; on the next start the map shows the stars and, with one or more, picture 2 opens.
 		[Fact]
 		public void BrickArtPictureGivesStarsKeptOnTheMap()
@@ -114,7 +114,7 @@ namespace Tests
 			Assert.Contains("ButtonStage(Clone)299/ImageStar1/Icon: star", o);
 		}
 
-		// Job 11, challenge: its own map and scene; with the preset durations off the panel's apply; Next goes on to picture 2.
+		// Challenge: its own map and scene; with the preset durations off the panel's apply; Next goes on to picture 2.
 		[Fact]
 		public void ChallengeNextGoesOnToTheNextPicture()
 		{

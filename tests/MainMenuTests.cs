@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Jobs 2-4, 22 and 26: the profile, the main menu, the texts, the pause menu and the analytics, from the start.
+	// The profile, the main menu, the texts, the pause menu and the analytics, from the start.
 	public class MainMenuTests
 	{
 		const string Shoot = "drag 540 1500 400 800";
@@ -16,7 +16,7 @@ namespace Tests
 			return Regex.Matches(output, Regex.Escape(path) + ": (.*)").Cast<Match>().Select(m => m.Groups[1].Value.Trim()).ToArray();
 		}
 
-		// Job 2: a new profile has 1000 coins and 5 hearts (the tutorial stage takes one); coins, hearts and the
+		// A new profile has 1000 coins and 5 hearts (the tutorial stage takes one); coins, hearts and the
 		// tutorial flag are saved on change (bbb.dt, encrypted) and read back at the next start.
 		[Fact]
 		public void ProfileIsSavedOnChangeAndReadBackAtTheNextStart()
@@ -35,7 +35,7 @@ namespace Tests
 			Assert.Contains("ui_main/TextHeart: 4", third);
 		}
 
-		// Job 3: coins, hearts and the heart timer (refreshed each second); a button opens its dialog, the back key
+		// Coins, hearts and the heart timer (refreshed each second); a button opens its dialog, the back key
 		// closes it, the next back opens the exit popup, whose confirm saves and quits.
 		[Fact]
 		public void MainMenuShowsTheProfileAndBackOpensTheExitPopup()
@@ -51,7 +51,7 @@ namespace Tests
 			Assert.EndsWith("[APP] Quit", output.Trim());
 		}
 
-		// Job 3: the skip button is locked below stage 20; at a best of 20 (the admin field, then one shot) it costs 2 coins and starts at stage 10.
+		// The skip button is locked below stage 20; at a best of 20 (the admin field, then one shot) it costs 2 coins and starts at stage 10.
 		[Fact]
 		public void SkipUnlocksAtStage20AndCostsATenthOfTheBest()
 		{
@@ -67,7 +67,7 @@ namespace Tests
 			Assert.Contains("CanvasGame/TextCoin: " + (coins - 2).ToString("n0", System.Globalization.CultureInfo.InvariantCulture), output);
 		}
 
-		// Job 4: the system language picks language/lang_<code>; one with no file falls back to lang_us; the language buttons reload main.
+		// The system language picks language/lang_<code>; one with no file falls back to lang_us; the language buttons reload main.
 		[Fact]
 		public void TextsFollowTheSystemLanguageAndFallBackToUs()
 		{
@@ -80,7 +80,7 @@ namespace Tests
 			Assert.Contains("ui_main/ButtonStart/Text: Classic", french);
 		}
 
-		// Job 22: back opens the pause menu; its toggles are saved; resume waits for the interstitial, whose loading
+		// Back opens the pause menu; its toggles are saved; resume waits for the interstitial, whose loading
 		// overlay times out (no ad on the desktop), and leaving the app later does not end it again or close the next pause
 		// menu; main leaves the stage; the next start's pause menu shows the toggles.
 		[Fact]
@@ -102,7 +102,7 @@ namespace Tests
 			Assert.Contains("CanvasPauseDialog(Clone)/ButtonSoundBgm/Icon: music off", second);
 		}
 
-		// Job 22: with no network the resume's interstitial shows the toast (the desktop's overlay), gone 1.5 s later.
+		// With no network the resume's interstitial shows the toast (the desktop's overlay), gone 1.5 s later.
 		[Fact]
 		public void ToastShowsOnTheDesktopAndGoes()
 		{
@@ -113,7 +113,7 @@ namespace Tests
 			Assert.DoesNotContain("CanvasToast", output.Substring(last));
 		}
 
-		// Job 26: each Sway call reaches the stand-in with its event and parameters and is logged; app_start says
+		// Each Sway call reaches the stand-in with its event and parameters and is logged; app_start says
 		// "first" only on the first start.
 		[Fact]
 		public void AnalyticsEventsReachTheStandInWithTheirParameters()

@@ -36,7 +36,7 @@ namespace Tests
 			return c.ToArray();
 		}
 
-		// Job 14: waiting popup, match against the desktop opponent with both scores and the timer, the result with its
+		// Waiting popup, match against the desktop opponent with both scores and the timer, the result with its
 		// reason and tally, the log and profile uploaded, then rematch and leave.
 		[Fact]
 		public void MatchAgainstTheDesktopOpponentEndsWithResultAndUpload()
@@ -57,7 +57,7 @@ namespace Tests
 			Assert.Equal("[scene main]", rematch.Split('\n').Last(l => l.StartsWith("[scene")).Trim());
 		}
 
-		// Job 15: with pvp mode 1 in the player's local config, the waiting time (0 s) starts the PVE path, which replays
+		// With pvp mode 1 in the player's local config, the waiting time (0 s) starts the PVE path, which replays
 		// the match that the first start uploaded, as the player whose profile it uploaded.
 		[Fact]
 		public void PveReplaysTheMatchAnEarlierGameUploaded()
@@ -74,7 +74,7 @@ namespace Tests
 			Assert.Matches(@"TextResult: (You Win!|You Lose)[\s\S]+InfoOpponent/TextScore: (All Clear|DIE)", o);
 		}
 
-		// Job 15's error path: with no match log on the server yet, the log download fails and the waiting popup says the
+		// The PVE replay's error path: with no match log on the server yet, the log download fails and the waiting popup says the
 		// opponent has left instead of starting the replay.
 		[Fact]
 		public void PveWithNoUploadedLogReportsTheOpponentLeft()

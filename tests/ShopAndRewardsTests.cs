@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Jobs 16–21: shop, roulettes, balls dialog, ads, Google Play, the Facebook like reward — from main, as a player.
+	// Shop, roulettes, balls dialog, ads, Google Play, the Facebook like reward — from main, as a player.
 	public class ShopAndRewardsTests
 	{
 		const string Content = "CanvasShopDialog/Scroll View/Viewport/Content/";
@@ -13,7 +13,7 @@ namespace Tests
 		// The text printed after the last `marker`.
 		static string After(string output, string marker) { return output.Substring(output.LastIndexOf(marker)); }
 
-		// Job 16: the product list with the store's prices; buying asks the store, which answers unpaid (nothing
+		// The product list with the store's prices; buying asks the store, which answers unpaid (nothing
 		// granted); the shop's ad button spins the coin roulette.
 		[Fact]
 		public void ShopListsProductsBuyingStaysUnpaidAndTheAdSpinsTheRoulette()
@@ -30,7 +30,7 @@ namespace Tests
 			Assert.DoesNotContain("ui_main/TextCoin: 1,000", afterBuy);
 		}
 
-		// Job 16: main's No Ads button, the first thing tapped after the start, reaches the store (unpaid: kept).
+		// Main's No Ads button, the first thing tapped after the start, reaches the store (unpaid: kept).
 		[Fact]
 		public void NoAdsButtonAsksTheStoreWhichAnswersUnpaid()
 		{
@@ -40,7 +40,7 @@ namespace Tests
 			Assert.Contains("ui_main/ButtonNoAds", After(o, "[Store] Buy ads_199"));
 		}
 
-		// Job 17: the gift button shows a reward ad, the wheel spins and closes itself, the coins are granted
+		// The gift button shows a reward ad, the wheel spins and closes itself, the coins are granted
 		// and the gift timer restarts; the ball gacha costs 100 coins and grants a ball.
 		[Fact]
 		public void GiftAndBallGachaSpinTheirWheelsAndGrant()
@@ -56,7 +56,7 @@ namespace Tests
 			Assert.Contains("ch_cash1=-100, ball_get=[{\"ball_id\"", o);
 		}
 
-		// Job 18: the carousel shows grade, size and skill; viewing a new ball clears its badge; the selected
+		// The carousel shows grade, size and skill; viewing a new ball clears its badge; the selected
 		// ball's skill applies in the next game (PLUS: 3 more balls).
 		[Fact]
 		public void SelectedBallAppliesInTheNextGameAndViewingClearsNew()
@@ -89,7 +89,7 @@ namespace Tests
 			Assert.Contains("CanvasGame/TextBalls: 102", After(o, "[scene play99balls]"));
 		}
 
-		// Job 19: each position maps to its ad: the main bottom reward ad runs its reward; in a stage the top
+		// Each position maps to its ad: the main bottom reward ad runs its reward; in a stage the top
 		// banner shows, and resuming from pause shows the stage interstitial, which ends when the app comes back.
 		[Fact]
 		public void AdPositionsShowTheirAdsAndRunTheirCallbacks()
@@ -106,7 +106,7 @@ namespace Tests
 			Assert.Contains("result=COMPLETE}", stage);
 		}
 
-		// Job 20: sign-in (desktop) and the leaderboard/achievement screens from main; a new best is reported;
+		// Sign-in (desktop) and the leaderboard/achievement screens from main; a new best is reported;
 		// game over loads the weekly rank for the end popup.
 		[Fact]
 		public void GooglePlaySignsInReportsScoresAndLoadsTheWeeklyRank()
@@ -123,7 +123,7 @@ namespace Tests
 			Assert.Contains("CanvasPopupGameEnd(Clone)/RankingPanel/TextRankTitle: Weekly Rank", o);
 		}
 
-		// Job 21: main's SNS button opens the page; back in the app, ball 18 and 50 coins are granted, once.
+		// Main's SNS button opens the page; back in the app, ball 18 and 50 coins are granted, once.
 		[Fact]
 		public void FacebookLikeRewardsOnce()
 		{

@@ -19,7 +19,7 @@ namespace Tests
 			return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
 		}
 
-		// Job 12: tutorial and stage 2 cleared with stars; on the next start the map opens up to stage 3, trades 5 stars
+		// Tutorial and stage 2 cleared with stars; on the next start the map opens up to stage 3, trades 5 stars
 		// for 50 coins, and stage 3 starts with its table's 8 balls and spends a heart.
 		[Fact]
 		public void StagesGiveStarsAndTheMapTradesThemAndOpensTheNext()
@@ -47,7 +47,7 @@ namespace Tests
 			Assert.Contains("ui_main/TextHeart: 4", second.Substring(second.LastIndexOf("[scene ")));
 		}
 
-		// Job 13: five stages started spend the five hearts; with none the map opens the heart box instead of the stage,
+		// Five stages started spend the five hearts; with none the map opens the heart box instead of the stage,
 		// its unpaid purchase grants nothing, it offers no Ok that starts the stage, and the refill countdown runs on the clock.
 		[Fact]
 		public void NoHeartsOpenTheHeartBoxAndBuyingStaysUnpaid()

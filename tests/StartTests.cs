@@ -4,7 +4,7 @@ namespace Tests
 {
 	public class StartTests
 	{
-		// Job 1 (and the start itself): a new profile goes from the splash bar to the tutorial stage; once its first
+		// The start: a new profile goes from the splash bar to the tutorial stage; once its first
 		// shot is played, the next start (profile kept) goes to main.
 		[Fact]
 		public void NewProfileStartsTheTutorialThenMain()

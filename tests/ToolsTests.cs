@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Jobs 23-25 and 27: map tools, map builder dialogs, tuning/admin panels, test components.
+	// Map tools, map builder dialogs, tuning/admin panels, test components.
 	public class ToolsTests
 	{
 		// A map of 3 bricks on its first row; extraRow (one row more) goes on top of the kind layer.
@@ -14,7 +14,7 @@ namespace Tests
 			return "ver: 1\nsize: {x: 7, y: " + rows + "}\nlayers:\n- name: kind\n  map:\n" + kind + "- name: property\n  map:\n" + prop;
 		}
 
-		// Job 23: no local config: the remote address fails and the built-in config is used (it has no map 21);
+		// No local config: the remote address fails and the built-in config is used (it has no map 21);
 		// the legacy converter skips the stages it has no map for; a local config.yaml is read first: its maps validate
 		// (21 good, 22 too wide, 23 with a short row checked to its end) and the stage comes from it.
 		[Fact]
@@ -44,7 +44,7 @@ namespace Tests
 			Assert.Contains("CanvasPopupGameBeginStage(Clone)/TextMission: x 3", HostRun.Play(data, "wait 3", "screen"));
 		}
 
-		// Job 24: the size and durability dialogs fall back per field on bad input; leaving asks first, and only OK goes to main.
+		// The size and durability dialogs fall back per field on bad input; leaving asks first, and only OK goes to main.
 		[Fact]
 		public void MapBuilderDialogsAndConfirmedExit()
 		{
@@ -63,7 +63,7 @@ namespace Tests
 			Assert.Contains("[scene main]", o.Substring(ok));
 		}
 
-		// Job 25 (99 balls panel): fields restart the board and change speed and odds; LTY moves the board up, not sideways.
+		// 99 balls panel: fields restart the board and change speed and odds; LTY moves the board up, not sideways.
 		[Fact]
 		public void TuningPanelRestartsTheBoard()
 		{
@@ -79,7 +79,7 @@ namespace Tests
 			Assert.Contains("InputField_itemBounce/Placeholder: 0.5", after);
 		}
 
-		// Job 25 (admin and language): grants in 99 balls show on main at the next start (stars fill the stage map's reward bar);
+		// Admin and language panels: grants in 99 balls show on main at the next start (stars fill the stage map's reward bar);
 		// a language button reloads main in that language.
 		[Fact]
 		public void AdminGrantsAndLanguageButtons()
@@ -96,7 +96,7 @@ namespace Tests
 			Assert.Contains("ui_main/ButtonStart/Text: 클래식", o);
 		}
 
-		// Job 27: the test scene's components: the PVP log, a looked-up string, the four save files, the analytics demo, the camera pan.
+		// The test scene's components: the PVP log, a looked-up string, the four save files, the analytics demo, the camera pan.
 		[Fact]
 		public void TestSceneComponentsRun()
 		{
