@@ -75,7 +75,7 @@ public class UIMainAdjustment : MonoBehaviour {
 
 		// Height the screen would have at a reference width of 1080, e.g. 1080x2400 gives 2.222 *
 		// 1080 = 2400.
-		float screenHeigthRelative = ((float)Screen.height / (float)Screen.width) * 1080f;
+		float screenHeigthRelative = ((float)Screen.height / Screen.width) * Constants.defaultWidth;
 
 		// Free space above the background; a background shifted up by its anchored Y leaves that
 		// much less room on top.
@@ -85,11 +85,11 @@ public class UIMainAdjustment : MonoBehaviour {
 
 		// Moves the top bar by half of (gap minus its height) so it stays centred in the gap it
 		// will fill.
-		Vector3 topNewPosition = MainCam.ScreenToWorldPoint(new Vector3(sPosTop.x, sPosTop.y + ((gapTop - rectTop.sizeDelta.y) /2) * ((float)Screen.width / 1080f), 0));
+		Vector3 topNewPosition = MainCam.ScreenToWorldPoint(new Vector3(sPosTop.x, sPosTop.y + ((gapTop - rectTop.sizeDelta.y) /2) * (Screen.width / Constants.defaultWidth), 0));
 		// Z is reset because ScreenToWorldPoint with depth 0 lands on the camera plane.
 		topNewPosition.z = 0;
 		trnTop.position = topNewPosition;
-		Vector3 bottomNewPosition = MainCam.ScreenToWorldPoint(new Vector3(sPosBottom.x, sPosBottom.y - ((gapBottom - rectBottom.sizeDelta.y) /2) * ((float)Screen.width / 1080f), 0));
+		Vector3 bottomNewPosition = MainCam.ScreenToWorldPoint(new Vector3(sPosBottom.x, sPosBottom.y - ((gapBottom - rectBottom.sizeDelta.y) /2) * (Screen.width / Constants.defaultWidth), 0));
 		bottomNewPosition.z = 0;
 		trnBottom.position = bottomNewPosition;
 
@@ -107,7 +107,7 @@ public class UIMainAdjustment : MonoBehaviour {
 		RectTransform rectBottom = trnBottom.GetComponent<RectTransform>();
 
 		float screenWidthRelative = ((float)Screen.width / (float)Screen.height) * 1920f;
-		float screenHeigthRelative = ((float)Screen.height / (float)Screen.width) * 1080f;
+		float screenHeigthRelative = ((float)Screen.height / Screen.width) * Constants.defaultWidth;
 
 		Debug.Log(string.Format("Screen:w:{0} h:{1}", Screen.width, Screen.height));
 		Debug.Log(string.Format("Screen:screenWidthRelative:{0} screenHeigthRelative:{1}", screenWidthRelative, screenHeigthRelative));
