@@ -25,7 +25,7 @@ namespace UnityEngine
 			get { return _parent == null ? _lr : _parent.rotation * _lr; }
 			set { _lr = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
-		public Quaternion localRotation { get { return _lr; } set { _lr = value; } }
+		public Quaternion localRotation { set { _lr = value; } }
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return _parent == null ? _ls : Vector3.Scale(_parent.lossyScale, _ls); } }
 
