@@ -143,9 +143,9 @@ public class ScoreFor99Balls : SessionScoreEvent, ISessionScore {
             return;
         }
         sessionState = State.END;
-        // Listeners are notified before the session score is added to the asset total.
-        OnScoreChanged(EventArgs.Empty);
+        // The session score is added to the asset total first, so listeners see the END totals.
         GameDirector.Instance.asset.Score99Balls += _sessionScore;
+        OnScoreChanged(EventArgs.Empty);
     }
 
     /// <summary>

@@ -102,15 +102,19 @@ namespace RaldaNo.MPGame
 				Cleaning();
 				return;
 			}
-			List<MultiPlayGamer> multiPlayGamers;
+			List<Participant> multiPlayGamers;
 			int loopCoun = 0;
 			// Polls every 200 ms for at least five rounds (about 1 s) until two players are
-			// present. This blocks the calling thread, and it never ends if the second player
-			// never shows up.
+			// present. This blocks the calling thread; after 50 rounds (10 s) without the second
+			// player, the opponent is taken as gone.
 			do{
 				loopCoun++;
+				if (loopCoun > 50) {
+					pvpGame.OnOpponentLeftGame();
+					return;
+				}
 				Thread.Sleep(200);
-				multiPlayGamers = MultiPlayGamer.GetAllGamers();
+				multiPlayGamers = OpponentProxy.GetAllGamers();
 				Debug.Log("Waiting players "+loopCoun + " times current players:" + multiPlayGamers.Count);
 				if((multiPlayGamers.Count > 1) && (loopCoun >=5)){
 					break;
